@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class Player_AviatorMask : NetworkBehaviour
+{
+    public MeshRenderer rendMesh;
+	// Use this for initialization
+	void Start () {
+		
+	}
+	
+}
