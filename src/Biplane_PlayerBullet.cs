@@ -96,7 +96,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
 
                 // Damage is 90 times the hitbox multiplier, clamped to 70..999; the knockback sent
                 // is 20 along forward (300 / 15).
-                ShootersPlayerScript.CallCmdTellServerWhoWasShot(Player.transform.name, uIdentityShootee,
+                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.transform.name, uIdentityShootee,
                     Mathf.RoundToInt(Mathf.Clamp((doDamageOf * _hitboxScript.DamageMultiplier), 70, 999)), 300f * transform.forward / 15);
 
                 // Local impulse is the full 300 while the value sent to the server is divided by
@@ -111,7 +111,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                 
                 // AI dies locally right away and the kill is also sent to the server.
                 _hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(300f * transform.forward / 15, 0);
-                ShootersPlayerScript.CallCmdShootAIPlayer(Player.name, 300f * transform.forward / 15, 0);
+                ShootersPlayerScript.CmdShootAIPlayer(_hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 300f * transform.forward / 15, 0);
 
                 transform.position = _hit.point;
                 bulletHasHit = true;
@@ -135,18 +135,18 @@ public class Biplane_PlayerBullet : MonoBehaviour
                 {
                     if (_hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
                     {
-                        ShootersPlayerScript.CallCmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
+                        ShootersPlayerScript.CmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
                     }	
                 }
             }
             if (!bulletHasHit)
             {
-                // AL47-tagged guns are read through the Weapon_M4 component as well.
-                if (_hit.collider.tag == "WeaponAL47")
+                // AK47-tagged guns are read through the Weapon_M4 component as well.
+                if (_hit.collider.tag == "WeaponAK47")
                 {
                     if (_hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
                     {
-                        ShootersPlayerScript.CallCmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
+                        ShootersPlayerScript.CmdShootGunOutOfHand(_hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.name, _hit.collider.gameObject.name, 2);
                     }
                 }
             }
@@ -157,7 +157,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     // Breakable pieces take double damage (180), applied locally and sent to the
                     // server by name.
                     _hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(doDamageOf * 2);
-                    ShootersPlayerScript.CallCmdBreakableObjectGeneric(_hit.collider.name, (doDamageOf * 2), 0);
+                    ShootersPlayerScript.CmdBreakableObjectGeneric(_hit.collider.name, (doDamageOf * 2), 0);
 
 
                     GameObject _bulletHolePrefab = (GameObject)Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
@@ -168,7 +168,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     _bulletHolePrefab.transform.parent = _hit.collider.transform;
 
                     // The collider's name is what identifies it to the server.
-                    ShootersPlayerScript.CallCmdBulletHolesBiplane(_bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name);   //INSTANTIATES BULLET HOLE THROUGH CMD
+                    ShootersPlayerScript.CmdBulletHolesBiplane(_bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name);   //INSTANTIATES BULLET HOLE THROUGH CMD
 
                     float randomScale = Random.Range(2.8f, 4.2f);
                     float randomRotationZ = UnityEngine.Random.Range(-200f, 200f);
@@ -181,7 +181,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     _ImpactFragmentsPrefab.transform.localEulerAngles += new Vector3(0, 0, randomRotationZ);
 
                     _hit.rigidbody.AddForceAtPosition( 300f * transform.forward, _hit.point, ForceMode.Impulse);
-                    ShootersPlayerScript.CallCmdAddForceByName(_hit.collider.gameObject.name, 300f * transform.forward);
+                    ShootersPlayerScript.CmdAddForceByName(_hit.collider.gameObject.name, 300f * transform.forward);
 
                     transform.position = _hit.point;
                     bulletHasHit = true;
@@ -202,7 +202,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                             // Faster planes take more damage: e.g. at 50 m/s, round(90 * .4 + 85)
                             // = 121.
                             int _addDamgeBasedOnVelocity = Mathf.RoundToInt(_hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.7f);
-                            ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(_biplanePartName, Mathf.RoundToInt(doDamageOf * .4f + _addDamgeBasedOnVelocity));
+                            ShootersPlayerScript.CmdTellServerBiplaneWasShot(_biplanePartName, Mathf.RoundToInt(doDamageOf * .4f + _addDamgeBasedOnVelocity));
 
 
                             _hit.rigidbody.AddForceAtPosition(300f * transform.forward, _hit.point, ForceMode.Impulse);
@@ -224,7 +224,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
 
                         _bulletHolePrefab.transform.parent = _hit.collider.transform;
 
-                        ShootersPlayerScript.CallCmdBulletHolesBiplane(_bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name);   //INSTANTIATES BULLET HOLE THROUGH CMD
+                        ShootersPlayerScript.CmdBulletHolesBiplane(_bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name);   //INSTANTIATES BULLET HOLE THROUGH CMD
 
                         float randomScale = Random.Range(2.8f, 4.2f);
                         float randomRotationZ = UnityEngine.Random.Range(-200f, 200f);

@@ -110,7 +110,7 @@ public class Envi_BreakBuildingPiece : MonoBehaviour
 
             if (totalDetroyForce > 4000)
             {
-                parentBuildingScript.CallCmdBreakSpecificPiece(gameObject.name);
+                parentBuildingScript.CmdBreakSpecificPiece(gameObject.name);
             }
         }
     }

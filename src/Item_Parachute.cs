@@ -91,6 +91,12 @@ public class Item_Parachute : NetworkBehaviour {
         Invoke("CmdDestroyItem", 10);
     }
 
+    [Command]
+    void CmdDestroyItem()
+    {
+        NetworkServer.Destroy(gameObject);
+    }
+
 
     void UNetVersion()
     {

@@ -87,13 +87,14 @@ public class Player_Bullet : MonoBehaviour
 
                 var _hitboxScript = _hit.collider.GetComponent<Player_Hitboxes>();
                 string uIdentityShootee = _hitboxScript.playerID.transform.name;
+                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, uIdentityShootee, Mathf.RoundToInt(ShootersPlayerScript.damage * _hitboxScript.DamageMultiplier), (50 * transform.forward) / 3);
                 transform.position = _hit.point;
 
                 bulletHasHit = true;
             }
 
             if (!bulletHasHit && _hit.collider.tag == "BreakableWall"){
-                ShootersPlayerScript.CallCmdDoDamageToTower(1);
+                ShootersPlayerScript.CmdDoDamageToTower(1);
                 transform.position = _hit.point;
                 bulletHasHit = true;
             }
@@ -111,7 +112,7 @@ public class Player_Bullet : MonoBehaviour
                     string _biplanePartName = _hit.collider.transform.name;
                     int _addDamgeBasedOnVelocity = Mathf.RoundToInt(_hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.7f);
 
-                    ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(_biplanePartName, Mathf.RoundToInt(ShootersPlayerScript.damage + _addDamgeBasedOnVelocity));
+                    ShootersPlayerScript.CmdTellServerBiplaneWasShot(_biplanePartName, Mathf.RoundToInt(ShootersPlayerScript.damage + _addDamgeBasedOnVelocity));
                 }
 
                 if (_hit.collider.GetComponent<Rigidbody>() != null)
@@ -123,7 +124,7 @@ public class Player_Bullet : MonoBehaviour
                 GameObject _ImpactFragmentsPrefab = (GameObject)Instantiate(ImpactFragmentsPrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
 
                 bulletHolePrefab.transform.parent = _hit.collider.transform;
-                ShootersPlayerScript.CallCmdBulletHoles(bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name, true);
                 float randomScale = UnityEngine.Random.Range(0.8f, 1.2f);
                 float randomRotationZ = UnityEngine.Random.Range(-200f, 200f);
 

@@ -19,6 +19,17 @@ public class Player_PogoStick : NetworkBehaviour {
         playerItemsScript = GetComponent<Player_PickupItems>();
         this.enabled = false;
     }
+    void FixedUpdate()
+    {
+        if (isLocalPlayer)
+        {
+            ControlPogoStick();
+        }
+        if (isReadyToBounceAgain)
+        {
+            PogoRaycast();
+        }
+    }
     void ControlPogoStick()
     {
         relVelocity = transform.InverseTransformDirection(rb.velocity);

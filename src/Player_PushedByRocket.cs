@@ -105,6 +105,7 @@ public class Player_PushedByRocket : NetworkBehaviour
     public void RpcPushPlayerByRocket(Vector3 _rocketPos, Vector3 _pushDirection, string _nameOfRocketShooter)
     {
         playerWhoShotTheRocket = _nameOfRocketShooter;
+        this.enabled = true;
 
         InvokeRepeating("RayCastForWallToCrashInto", 0.5f, 0.5f);
 

@@ -197,14 +197,15 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	void Update () {
 
 		if (isLocalPlayer) { 
-
+			CheckIfShooting();
+			LaserSight();
         }
 
     }
 
 
 	void FixedUpdate () {
-
+		RecoilLevel();
 	}
 
 
@@ -245,7 +246,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	[Command]
 	void CmdAK47LaserOnOrOff(bool _on)
     {
-		weaponAK47Script.NetworkisLaserOn = _on;
+		weaponAK47Script.isLaserOn = _on;
 
 		if (_on == true)
         {
@@ -511,8 +512,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 				// ammo needed to fill clip that is not full
 				ammoNeededToFillClip = 30 - weaponM4Script.ammoInClip;
 
-				weaponM4Script.NetworkammoInClip = 30;
-				weaponM4Script.Networkammo -= ammoNeededToFillClip;
+				weaponM4Script.ammoInClip = 30;
+				weaponM4Script.ammo -= ammoNeededToFillClip;
 
 
 				ammoText.text = weaponM4Script.ammo.ToString ();
@@ -525,8 +526,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			// else if theres not enough ammo in reserve to give a clip after current one is depleated load clip with only the remaining ammo
 			else if (weaponM4Script.ammo > 0) {
-				weaponM4Script.NetworkammoInClip = weaponM4Script.ammo;
-				weaponM4Script.Networkammo = 0;
+				weaponM4Script.ammoInClip = weaponM4Script.ammo;
+				weaponM4Script.ammo = 0;
 		
 				ammoText.text = weaponM4Script.ammo.ToString ();
 				ammoInClipText.text = weaponM4Script.ammoInClip.ToString ();
@@ -545,8 +546,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	[Command]
 	void CmdUpdateM4AmmoOnServer(int _ammoInClip, int _ammo)
 	{
-		weaponM4Script.NetworkammoInClip = _ammoInClip;
-		weaponM4Script.Networkammo = _ammo;
+		weaponM4Script.ammoInClip = _ammoInClip;
+		weaponM4Script.ammo = _ammo;
 	}
 
 	[Command]
@@ -722,8 +723,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 				// ammo needed to fill clip that is not full
 				ammoNeededToFillClip = 30 - weaponAK47Script.ammoInClip;
 
-				weaponAK47Script.NetworkammoInClip = 30;
-				weaponAK47Script.Networkammo -= ammoNeededToFillClip;
+				weaponAK47Script.ammoInClip = 30;
+				weaponAK47Script.ammo -= ammoNeededToFillClip;
 
 
 				ammoText.text = weaponAK47Script.ammo.ToString();
@@ -737,8 +738,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			// else if theres not enough ammo in reserve to give a clip after current one is depleated load clip with only the remaining ammo
 			else if (weaponAK47Script.ammo > 0)
 			{
-				weaponAK47Script.NetworkammoInClip = weaponAK47Script.ammo;
-				weaponAK47Script.Networkammo = 0;
+				weaponAK47Script.ammoInClip = weaponAK47Script.ammo;
+				weaponAK47Script.ammo = 0;
 
 				ammoText.text = weaponAK47Script.ammo.ToString();
 				ammoInClipText.text = weaponAK47Script.ammoInClip.ToString();
@@ -757,8 +758,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	[Command]
 	void CmdUpdateAK47AmmoOnServer(int _ammoInClip, int _ammo)
 	{
-		weaponAK47Script.NetworkammoInClip = _ammoInClip;
-		weaponAK47Script.Networkammo = _ammo;
+		weaponAK47Script.ammoInClip = _ammoInClip;
+		weaponAK47Script.ammo = _ammo;
 	}
 
 
@@ -787,9 +788,9 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 		{
 			Debug.Log("play reload anim on network");
 
-			if (GameObject.Find("_playerID") != null)
+			if (GameObject.Find(_playerID) != null)
 			{
-				GameObject magObj = GameObject.Find("_playerID");
+				GameObject magObj = GameObject.Find(_playerID);
 				magObj.GetComponent<Player_Shoot_secondAttempt>().NetworkReloadAK47();
 
 				NetworkReloadAK47();
@@ -1128,10 +1129,12 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 	public void LaserSightOn()
 	{
+		laserLR.enabled = true;
 	}
 
 	public void LaserSightOff()
 	{
+		laserLR.enabled = false;
 	}
 
 
@@ -1513,6 +1516,26 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	[Command]
 	public void CmdShootGunOutOfHand(string playerWhoHasTheGun, string gunName, int _1dropsound_2shotsound)
 	{
+		Weapon_M4 gunScript = GameObject.Find(gunName).GetComponent<Weapon_M4>();
+		Player_Shoot_secondAttempt ownerShootScript = GameObject.Find(playerWhoHasTheGun).GetComponent<Player_Shoot_secondAttempt>();
+
+		gunScript.isOwned = false;
+		gunScript.Owner = null;
+		gunScript.transform.parent = null;
+		gunScript.rb.isKinematic = false;
+
+		if (ownerShootScript.weaponM4Script == gunScript) {
+			ownerShootScript.playerItemsScript.hasWeaponM4 = false;
+			ownerShootScript.weaponM4Script = null;
+		}
+		if (ownerShootScript.weaponAK47Script == gunScript) {
+			ownerShootScript.playerItemsScript.hasWeaponAK47 = false;
+			ownerShootScript.weaponAK47Script = null;
+		}
+
+		if (_1dropsound_2shotsound == 2) {
+			RpcPlayGunShotOutOfHandSound(gunName);
+		}
     }
 
 	[ClientRpc]

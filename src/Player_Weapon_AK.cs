@@ -283,7 +283,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 		
 		if (isLocalPlayer) {
 			CmdReloadFinished();
-			if(ammo >= clipSize) {
+			if(ammo >= clipSize - ammoInClip) {
 				int ammoDifference = clipSize - ammoInClip;
 				ammoInClip = clipSize;
 				ammo -= ammoDifference;
@@ -292,7 +292,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip + "";
 				
 			} else if (ammo > 0) {
-				ammoInClip = ammo;
+				ammoInClip += ammo;
 				ammo = 0;
 				pScripts.levelSettingsToPlayerScript.ammoText.text = ammo + "";
 				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip + "";

@@ -591,7 +591,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
                         if (shooterObj != null)
                         {
                             Player_Team team = shooterObj.GetComponent<Player_Team>();
-                            if (pScripts.playerTeamScript.team1or2 == team.team1or2)
+                            if (enemyPScripts.hitBoxPScripts.playerTeamScript.team1or2 == team.team1or2)
                                 damageAmount = 0;
                         }
                     }

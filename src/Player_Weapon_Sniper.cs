@@ -292,7 +292,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 			
 			CmdReloadFinished ();
 
-			if (ammo >= clipSize) {
+			if (ammo >= clipSize - ammoInClip) {
 				int reloadDifference = clipSize - ammoInClip;
 				ammoInClip = clipSize;
 				ammo -= reloadDifference;
@@ -300,7 +300,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString ();
 			} else {
 				if (ammo > 0) {
-					ammoInClip = ammo;
+					ammoInClip += ammo;
 					ammo = 0;
 					pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString ();
 					pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString ();

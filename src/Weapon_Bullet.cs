@@ -125,14 +125,14 @@ public class Weapon_Bullet : MonoBehaviour {
 						string otherPlayerStringID = thisPScriptsHit.playerID.transform.name;
 
 						if(thisPScriptsHit.DamageMultiplier == 2f && (finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier) > 100) {
-							ShootersPlayerScript.CallCmdHeadOff(otherPlayerStringID, 50 * transform.forward);
+							ShootersPlayerScript.CmdHeadOff(otherPlayerStringID, 50 * transform.forward);
 						}
 
 						if(knocksPlayerOver) {
-							ShootersPlayerScript.CallCmdKnockOverPlayerAndApplyForce(otherPlayerStringID, 50 * transform.forward * forceMultiplier, hit.point);
+							ShootersPlayerScript.CmdKnockOverPlayerAndApplyForce(otherPlayerStringID, 50 * transform.forward * forceMultiplier, hit.point);
 						}
 
-						ShootersPlayerScript.CallCmdTellServerWhoWasShot(Player.name, otherPlayerStringID, Mathf.RoundToInt(finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier), 50 * transform.forward / 3 * forceMultiplier);
+						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, otherPlayerStringID, Mathf.RoundToInt(finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier), 50 * transform.forward / 3 * forceMultiplier);
 						
 						hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 						GameObject bloodPart = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -141,7 +141,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
 						}
 						bloodPart.transform.parent = hit.collider.transform;
-						ShootersPlayerScript.CallCmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
+						ShootersPlayerScript.CmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 						float scaRand = Random.Range(0.03f, 0.032f);
 						float scaRandRot = Random.Range(-200f, 200f);
 						bloodPart.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
@@ -163,7 +163,7 @@ public class Weapon_Bullet : MonoBehaviour {
 					if(!isServerBullet) {
 						if(hit.rigidbody != null) {
 							hit.rigidbody.AddForce(transform.forward * 50 * forceMultiplier, ForceMode.Impulse);
-							ShootersPlayerScript.CallCmdAddForceByName(hit.collider.name, transform.forward * 50 * forceMultiplier);
+							ShootersPlayerScript.CmdAddForceByName(hit.collider.name, transform.forward * 50 * forceMultiplier);
 						}
 
 						GameObject bloodPart = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -171,7 +171,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
 						}
 						bloodPart.transform.parent = hit.collider.transform;
-						ShootersPlayerScript.CallCmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
+						ShootersPlayerScript.CmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 						float scaRand = Random.Range(0.03f, 0.032f);
 						float scaRandRot = Random.Range(-200f, 200f);
 						bloodPart.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
@@ -197,10 +197,10 @@ public class Weapon_Bullet : MonoBehaviour {
 						}
 						bool friendlyFire = pScripts.levelSettingsToPlayerScript.friendlyFire;
 						if(sameTeam && friendlyFire){
-							pScripts.playerThrowGrenadeScript.CallCmdExplodeBletGrenade(Player.name, otherPlayerScripts.name);
+							pScripts.playerThrowGrenadeScript.CmdExplodeBletGrenade(Player.name, otherPlayerScripts.name);
 							pScripts.levelSettingsToPlayerScript.ToolTip("You shot a grenade on " + hit.collider.GetComponentInParent<Player_ID>().playerCustomName + "'s belt!", 3, 1);
 						} else if (!sameTeam) {
-							pScripts.playerThrowGrenadeScript.CallCmdExplodeBletGrenade(Player.name, otherPlayerScripts.name);
+							pScripts.playerThrowGrenadeScript.CmdExplodeBletGrenade(Player.name, otherPlayerScripts.name);
 							pScripts.levelSettingsToPlayerScript.ToolTip("You shot a grenade on " + hit.collider.GetComponentInParent<Player_ID>().playerCustomName + "'s belt!", 3, 1);
 						}
 					}
@@ -213,7 +213,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				 // if bullet hits a "LiveRocket" tagged object (non-fixed pos rb object) ie. angled rocket specialized launcher
 				if(!bulletHasHit && hit.collider.CompareTag("LiveRocket")) {
 					if(!isServerBullet) {
-						pScripts.playerBazookaScript.CallCmdShootLiveRocketOutOfAir(hit.collider.GetComponent<ShootLiveRocketOutOfAir>().RocketGM.name, hit.point);
+						pScripts.playerBazookaScript.CmdShootLiveRocketOutOfAir(hit.collider.GetComponent<ShootLiveRocketOutOfAir>().RocketGM.name, hit.point);
 					}
 					
 					transform.position = hit.point;
@@ -225,7 +225,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.tag == "AIHitboxes") {
 					if(!isServerBullet) {
 						hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie(50 * transform.forward / 3, 0);
-						ShootersPlayerScript.CallCmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 50 * transform.forward / 3, 0);
+						ShootersPlayerScript.CmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.name, 50 * transform.forward / 3, 0);
 					}
 					
 					transform.position = hit.point;
@@ -237,7 +237,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.tag == "CoopEnemy") {
 					if(!isServerBullet) {
 						_LevelSettingsToPlayer ProgressTracker = FindObjectOfType<_LevelSettingsToPlayer>();
-						ProgressTracker.NetworkCOOPEnemiesKilledCount = ProgressTracker.COOPEnemiesKilledCount + 1;
+						ProgressTracker.COOPEnemiesKilledCount = ProgressTracker.COOPEnemiesKilledCount + 1;
 
 	                    ProgressTracker.COOP_EnemiesKilledText.text = ProgressTracker.COOPEnemiesKilledCount.ToString();
 	                    
@@ -256,9 +256,9 @@ public class Weapon_Bullet : MonoBehaviour {
 				 // if bullet hits an item in your nearby inventory
 				if(!bulletHasHit && hit.collider.CompareTag("ShootPlayerItem")) {
 					if(!isServerBullet) {
-						Player.GetComponent<Player_PickupItems>().CallCmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name, transform.forward * 50 * forceMultiplier, hit.point);
+						Player.GetComponent<Player_PickupItems>().CmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name, transform.forward * 50 * forceMultiplier, hit.point);
 						GameObject hitPart = (GameObject)Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
-						ShootersPlayerScript.CallCmdMetalHitEffect(hit.point, hit.normal);
+						ShootersPlayerScript.CmdMetalHitEffect(hit.point, hit.normal);
 					}
 					
 					transform.position = hit.point;
@@ -268,7 +268,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				 // if bullet hits a football
 				if(!bulletHasHit && hit.collider.CompareTag("Ball")) {
 					if(!isServerBullet) {
-						pScripts.playerKickBallScript.CallCmdKickBall(hit.collider.attachedRigidbody.name, transform.forward * 10 * forceMultiplier);
+						pScripts.playerKickBallScript.CmdKickBall(hit.collider.attachedRigidbody.name, transform.forward * 10 * forceMultiplier);
 					}
 					
 					transform.position = hit.point;
@@ -279,7 +279,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.tag == "BBreakPiece") {
 					if(!isServerBullet) {
 						hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(damage);
-						ShootersPlayerScript.CallCmdBreakableObjectGeneric(hit.collider.name, damage, 0);
+						ShootersPlayerScript.CmdBreakableObjectGeneric(hit.collider.name, damage, 0);
 						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 
 						float scaRand = Random.Range(0.8f, 1.2f);
@@ -291,20 +291,20 @@ public class Weapon_Bullet : MonoBehaviour {
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
-							ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						} else {
 							GameObject bHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
-							ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
+							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 						}
 						impactObj.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 						impactObj.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
 						hit.rigidbody.AddForceAtPosition(50 * transform.forward * forceMultiplier, hit.point, ForceMode.Impulse);
-						ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
+						ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
 					}
 					
 					transform.position = hit.point;
@@ -319,7 +319,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						bHole.transform.parent = hit.collider.transform;
-						ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+						ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						float scaRand = Random.Range(0.8f, 1.2f);
 						float rotRand = Random.Range(-200f, 200f);
 						bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
@@ -327,7 +327,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						impactObj.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 						impactObj.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
-						ShootersPlayerScript.CallCmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.name, damage);
+						ShootersPlayerScript.CmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.name, damage);
 					}
 					
 					transform.position = hit.point;
@@ -342,13 +342,13 @@ public class Weapon_Bullet : MonoBehaviour {
 						if(!isServerBullet) {
 							string otherPlayerStringID = hit.collider.transform.name;
 							int velMag = Mathf.RoundToInt(hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.5f);
-							ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(otherPlayerStringID, Mathf.RoundToInt(damage + velMag));
+							ShootersPlayerScript.CmdTellServerBiplaneWasShot(otherPlayerStringID, Mathf.RoundToInt(damage + velMag));
 						}
 					}
 					if(!isServerBullet) {
 						if(hit.rigidbody != null) {
 							hit.rigidbody.AddForceAtPosition(50 * transform.forward * forceMultiplier, hit.point, ForceMode.Impulse);
-							ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
+							ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward * forceMultiplier);
 						}
 						
 						float scaRand = Random.Range(0.8f, 1.2f);
@@ -359,14 +359,14 @@ public class Weapon_Bullet : MonoBehaviour {
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
-							ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						} else {
 							GameObject bHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
-							ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
+							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 						}
 						
 						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -449,7 +449,7 @@ public class Weapon_Bullet : MonoBehaviour {
 					bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
 				}
 				bloodPart.transform.parent = hit.collider.transform;
-				ShootersPlayerScript.CallCmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
+				ShootersPlayerScript.CmdCharacterBloodEffect(bloodPart.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 				float scaRand = Random.Range(0.03f, 0.032f);
 				float scaRandRot = Random.Range(-200f, 200f);
 				bloodPart.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
@@ -461,7 +461,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
 				GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 				bHole.transform.parent = hit.collider.transform;
-				ShootersPlayerScript.CallCmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
+				ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 				float scaRand = Random.Range(0.8f, 1.2f);
 				float rotRand = Random.Range(-200f, 200f);
 				bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);

@@ -86,14 +86,14 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 string hitEnemy = health.playerID.transform.name;
                 // Damage is the shooter's base damage scaled by the hitbox multiplier and rounded;
                 // the force argument is a third of the local impulse.
-                ShootersPlayerScript.CallCmdTellServerWhoWasShot(Player.name, hitEnemy, Mathf.RoundToInt(ShootersPlayerScript.damage * (health.DamageMultiplier)), (50 * transform.forward) / 3);
+                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, hitEnemy, Mathf.RoundToInt(ShootersPlayerScript.damage * (health.DamageMultiplier)), (50 * transform.forward) / 3);
                 hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
                 GameObject MyBloodCharacterHitObj = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 // Parenting to the hit bone makes the effect follow the body, and its local
                 // position is what gets sent to other clients.
                 MyBloodCharacterHitObj.transform.parent = hit.collider.transform;
-                ShootersPlayerScript.CallCmdCharacterBloodEffect(MyBloodCharacterHitObj.transform.localPosition, hit.normal, hit.collider.transform.transform.transform.transform.transform.transform.name, 0);
+                ShootersPlayerScript.CmdCharacterBloodEffect(MyBloodCharacterHitObj.transform.localPosition, hit.normal, hit.collider.transform.transform.transform.transform.transform.transform.name, 0);
 
                 float randomSizeNumber = Random.Range(0.03f, 0.032f);
                 float randomRotationZNumber = Random.Range(-200f, 200f);
@@ -107,16 +107,15 @@ public class Weapon_M4_Bullet : MonoBehaviour
             if (hit.collider.tag == "AIHitboxes")
             {
                 hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie((50 * transform.forward) / 3, 0);
-                ShootersPlayerScript.CallCmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.transform.name, (50 * transform.forward) / 3, 0);
+                ShootersPlayerScript.CmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.transform.name, (50 * transform.forward) / 3, 0);
                 transform.position = hit.point;
                 bulletHasHit = true;
             }
             if (hit.collider.tag == "CoopEnemy") 
             {
                 _LevelSettingsToPlayer LevelSettingsToPlayer = FindObjectOfType<_LevelSettingsToPlayer>();
-                // The count is read from one property and written through the Network-prefixed
-                // one, so it is raised by one from the current value.
-                LevelSettingsToPlayer.NetworkCOOPEnemiesKilledCount = LevelSettingsToPlayer.COOPEnemiesKilledCount + 1;
+                // The SyncVar count is raised by one from the current value.
+                LevelSettingsToPlayer.COOPEnemiesKilledCount = LevelSettingsToPlayer.COOPEnemiesKilledCount + 1;
                 LevelSettingsToPlayer.COOP_EnemiesKilledText.text = LevelSettingsToPlayer.COOPEnemiesKilledCount.ToString();
                 hit.collider.GetComponentInParent<AI_CoopEnemy>().isDead = true;
                 // Retagging prevents a later bullet from killing or counting the same enemy again
@@ -132,21 +131,21 @@ public class Weapon_M4_Bullet : MonoBehaviour
             // checks in this same step.
             if (!bulletHasHit && hit.collider.tag == "WeaponM4" && hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
             {
-                ShootersPlayerScript.CallCmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.transform.name, hit.collider.gameObject.transform.name, 2);
+                ShootersPlayerScript.CmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.transform.name, hit.collider.gameObject.transform.name, 2);
             }
             if (!bulletHasHit && hit.collider.tag == "WeaponAK47" && hit.collider.gameObject.GetComponent<Weapon_M4>().isOwned)
             {
-                ShootersPlayerScript.CallCmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.transform.name, hit.collider.gameObject.transform.name, 2);
+                ShootersPlayerScript.CmdShootGunOutOfHand(hit.collider.gameObject.GetComponent<Weapon_M4>().Owner.transform.name, hit.collider.gameObject.transform.name, 2);
             }
             if (!bulletHasHit && hit.collider.tag == "BBreakPiece")
             {
                 hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(ShootersPlayerScript.damage);
 
-                ShootersPlayerScript.CallCmdBreakableObjectGeneric(hit.collider.name, ShootersPlayerScript.damage, 0);
+                ShootersPlayerScript.CmdBreakableObjectGeneric(hit.collider.name, ShootersPlayerScript.damage, 0);
                 GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
-                ShootersPlayerScript.CallCmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
                 float randomRotationZNumber = Random.Range(-200f, 200f);
                 MyBulletHoleObj.transform.localScale += new Vector3(randomSizeNumber, randomSizeNumber, randomSizeNumber);
@@ -157,7 +156,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 // Uses hit.rigidbody without a null check, so breakable pieces are expected to
                 // carry a Rigidbody.
                 hit.rigidbody.AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
-                ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
+                ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
 
                 transform.position = hit.point;
                 bulletHasHit = true;
@@ -168,7 +167,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
-                ShootersPlayerScript.CallCmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
                 float randomRotationZNumber = Random.Range(-200f, 200f);
                 MyBulletHoleObj.transform.localScale += new Vector3(randomSizeNumber, randomSizeNumber, randomSizeNumber);
@@ -177,7 +176,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 MyFragmentsObj.transform.localEulerAngles += new Vector3(0, 0, randomRotationZNumber);
                 #endregion
 
-                ShootersPlayerScript.CallCmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.transform.name, ShootersPlayerScript.damage);
+                ShootersPlayerScript.CmdDamageTree(hit.collider.GetComponentInParent<Environment_Tree>().gameObject.transform.name, ShootersPlayerScript.damage);
 
                 transform.position = hit.point;
                 bulletHasHit = true;
@@ -191,17 +190,17 @@ public class Weapon_M4_Bullet : MonoBehaviour
                     string BiplaneID = hit.collider.transform.name;
                     // Vehicle damage adds 1.7 per m/s of the vehicle's speed, e.g. 20 m/s adds 34.
                     int bulletDmg = Mathf.RoundToInt(hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.7f);
-                    ShootersPlayerScript.CallCmdTellServerBiplaneWasShot(BiplaneID, Mathf.RoundToInt(ShootersPlayerScript.damage + bulletDmg));
+                    ShootersPlayerScript.CmdTellServerBiplaneWasShot(BiplaneID, Mathf.RoundToInt(ShootersPlayerScript.damage + bulletDmg));
                 }
                 if (hit.collider.GetComponent<Rigidbody>() != null)
                 {
                     hit.rigidbody.AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
-                    ShootersPlayerScript.CallCmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
+                    ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
                 }
                 GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
-                ShootersPlayerScript.CallCmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
+                ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
                 float randomRotationZNumber = Random.Range(-200f, 200f);
                 MyBulletHoleObj.transform.localScale += new Vector3(randomSizeNumber, randomSizeNumber, randomSizeNumber);

@@ -57,7 +57,7 @@ public class Weapon_Rocket : MonoBehaviour
             // client tracer dummies only show visuals.
             if (!isClientTracerDummy && !isExploded)
             {
-                pScripts.playerBazookaScript.CallCmdExplode(transform.position,transform.name, pScripts.name);
+                pScripts.playerBazookaScript.CmdExplode(transform.position,transform.name, pScripts.name);
             }
             Destroy(gameObject);
             Destroy(bulletTracer);
@@ -84,7 +84,7 @@ public class Weapon_Rocket : MonoBehaviour
                 if (Vector3.Distance(bulletStartPos, hit.point) < 8 && hit.collider.CompareTag("PlayerHitboxes"))
                 {
                     Player_Hitboxes health = hit.collider.GetComponent<Player_Hitboxes>();
-                    pScripts.playerPushedByRocketScript.CallCmdPushPlayerByRocket(health.playerID.name, hit.point, transform.forward);
+                    pScripts.playerPushedByRocketScript.CmdPushPlayerByRocket(health.playerID.name, hit.point, transform.forward);
                     Destroy(gameObject);
                     Destroy(bulletTracer);
 
@@ -92,7 +92,7 @@ public class Weapon_Rocket : MonoBehaviour
                 }
                 if (hit.collider.CompareTag("Vehicle"))
                 {
-                    pScripts.playerBazookaScript.CallCmdExplode(transform.position,transform.name, pScripts.name);
+                    pScripts.playerBazookaScript.CmdExplode(transform.position,transform.name, pScripts.name);
                     // Marks the rocket as exploded so Update does not send a second explosion for
                     // the same hit.
                     isExploded = true;

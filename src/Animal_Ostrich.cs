@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Animal_Ostrich : MonoBehaviour {
+    public Transform playterAttachTrans;
+}
