@@ -15,11 +15,16 @@ public class Environment_BuildingBreakable : NetworkBehaviour {
 
     [Command]
     public void CmdBreakSpecificPiece(string _pieceName) {
+        BreakSpecificPiece(_pieceName);
         RpcBreakSpecificPiece(_pieceName);
     }
 
     [ClientRpc]
     void RpcBreakSpecificPiece(string _pieceName) {
+        BreakSpecificPiece(_pieceName);
+    }
+
+    void BreakSpecificPiece(string _pieceName) {
         foreach (Envi_BreakBuildingPiece piece in GetComponentsInChildren<Envi_BreakBuildingPiece>()) {
             if (piece.name == _pieceName && !piece.isBroken) {
                 piece.BreakPiece();

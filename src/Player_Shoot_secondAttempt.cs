@@ -506,8 +506,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 		// update scripts info localy
 		if (isLocalPlayer) {
 
-			// if theres enough ammo in reserve to give a clip after current one is depleated, give new clip
-			if (weaponM4Script.ammo >= 30) {
+			// if theres enough ammo in reserve to fill the clip, fill it
+			if (weaponM4Script.ammo >= 30 - weaponM4Script.ammoInClip) {
 
 				// ammo needed to fill clip that is not full
 				ammoNeededToFillClip = 30 - weaponM4Script.ammoInClip;
@@ -524,9 +524,9 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			} 
 
-			// else if theres not enough ammo in reserve to give a clip after current one is depleated load clip with only the remaining ammo
+			// else if theres not enough ammo in reserve to fill the clip, add the remaining ammo to it
 			else if (weaponM4Script.ammo > 0) {
-				weaponM4Script.ammoInClip = weaponM4Script.ammo;
+				weaponM4Script.ammoInClip += weaponM4Script.ammo;
 				weaponM4Script.ammo = 0;
 		
 				ammoText.text = weaponM4Script.ammo.ToString ();
@@ -716,8 +716,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 		if (isLocalPlayer)
 		{
 
-			// if theres enough ammo in reserve to give a clip after current one is depleated, give new clip
-			if (weaponAK47Script.ammo >= 30)
+			// if theres enough ammo in reserve to fill the clip, fill it
+			if (weaponAK47Script.ammo >= 30 - weaponAK47Script.ammoInClip)
 			{
 
 				// ammo needed to fill clip that is not full
@@ -735,10 +735,10 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			}
 
-			// else if theres not enough ammo in reserve to give a clip after current one is depleated load clip with only the remaining ammo
+			// else if theres not enough ammo in reserve to fill the clip, add the remaining ammo to it
 			else if (weaponAK47Script.ammo > 0)
 			{
-				weaponAK47Script.ammoInClip = weaponAK47Script.ammo;
+				weaponAK47Script.ammoInClip += weaponAK47Script.ammo;
 				weaponAK47Script.ammo = 0;
 
 				ammoText.text = weaponAK47Script.ammo.ToString();

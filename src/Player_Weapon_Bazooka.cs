@@ -395,7 +395,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
 
             if (_isBulletCam)
             {
-                pScripts.playerCamScript.BulletCamTargetTrans = rocketObj.GetComponent<Weapon_Bullet>().bulletCamTrans;
+                pScripts.playerCamScript.BulletCamTargetTrans = rocketObj.GetComponent<Weapon_Rocket>().bulletCamTrans;
                 pScripts.playerCamScript.PlayerCam.transform.parent = null;
             }
         }

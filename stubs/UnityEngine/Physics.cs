@@ -286,24 +286,29 @@ namespace UnityEngine
                     if (!trigger && w == 0)
                         continue;
 
+                    // The contact axis is the one of least penetration once this step's approach along it is taken
+                    // off, so that a small fast body is pushed back the way it came in.
                     int axis = 0;
-                    float depth = float.MaxValue;
+                    float depth = 0, best = float.MaxValue, gap = float.MaxValue;
+                    Vector3 rel = Velocity(ra) - Velocity(rb);
                     for (int k = 0; k < 3; k++)
                     {
-                        float o = Math.Min(Get(max[i], k), Get(max[j], k)) - Math.Max(Get(min[i], k), Get(min[j], k));
-                        if (o < depth)
+                        float o = Math.Min(Get(max[i], k) - Get(min[j], k), Get(max[j], k) - Get(min[i], k));
+                        gap = Math.Min(gap, o);
+                        if (o - Math.Abs(Get(rel, k)) * _dt < best)
                         {
+                            best = o - Math.Abs(Get(rel, k)) * _dt;
                             depth = o;
                             axis = k;
                         }
                     }
-                    if (depth <= -Skin)
+                    if (gap <= -Skin)
                         continue;
 
                     now.Add((a, b));
                     Contact c = new Contact { a = a, b = b, ra = ra, rb = rb, trigger = trigger, started = !Has(contacts, a, b) };
                     c.normal = Axis(axis) * (Get(min[i] + max[i], axis) < Get(min[j] + max[j], axis) ? -1 : 1);
-                    c.rel = Velocity(ra) - Velocity(rb);
+                    c.rel = rel;
                     found.Add(c);
                     if (!trigger && depth > 0)
                     {
