@@ -35,6 +35,9 @@ public class Biplane : NetworkBehaviour {
             isWrecked = true;
             Debug.Log(name + " was wrecked");
             if (isServer) {
+                foreach (Player_Vehicles rider in GetComponentsInChildren<Player_Vehicles>()) {
+                    ExitPlane(rider.name);
+                }
                 NetworkServer.Destroy(gameObject);
             }
         }

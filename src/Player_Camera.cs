@@ -37,11 +37,14 @@ public class Player_Camera : MonoBehaviour {
             CamTargetTrans = CamTrans1P;
         }
         cam_fov_target = CamDefaultFOV;
-        BulletCamTargetTrans = null;
-        PlayerCam.transform.parent = playerCamParent;
     }
 
     public void SetBulletCamHit() {
-        Invoke("ResetCamTargetTrans", 2f);
+        Invoke("EndBulletCam", 2f);
+    }
+
+    void EndBulletCam() {
+        BulletCamTargetTrans = null;
+        PlayerCam.transform.parent = playerCamParent;
     }
 }

@@ -36,7 +36,8 @@ namespace UnityEngine.Networking
 
     public class NetworkManager : MonoBehaviour
     {
-        public int numPlayers { get; set; }
+        // The players added for connections (ClientScene.AddPlayer).
+        public int numPlayers => ClientScene.addPlayerRequests;
         public static string networkSceneName { get; internal set; } = "";
 
         public virtual void ServerChangeScene(string newSceneName)
@@ -75,7 +76,7 @@ namespace UnityEngine.Networking
 
     public static class ClientScene
     {
-        public static int addPlayerRequests { get; internal set; }
+        internal static int addPlayerRequests;
 
         public static bool AddPlayer(short playerControllerId)
         {

@@ -158,6 +158,7 @@ namespace UnityEngine
 
         static HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>(new PairComparer());
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>(new PairComparer());
+        static int[] ignoredLayers = new int[32];
 
         // World shape of a collider: an oriented box (c, rot, half extents h) or a capsule (segment a-b, radius r).
         internal struct Shape
@@ -248,9 +249,17 @@ namespace UnityEngine
             }
         }
 
+        // The layer collision matrix: colliders on these two layers make no contacts and no trigger messages.
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            ignoredLayers[layer1] |= 1 << layer2;
+            ignoredLayers[layer2] |= 1 << layer1;
+        }
+
         internal static void ResetState()
         {
             ignored.Clear();
+            Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
             contacts.Clear();
         }
 
@@ -279,7 +288,7 @@ namespace UnityEngine
                 {
                     Collider a = cols[i], b = cols[j];
                     Rigidbody ra = body[i], rb = body[j];
-                    if (ra == rb || !a.Live || !b.Live || Has(ignored, a, b))
+                    if (ra == rb || !a.Live || !b.Live || Has(ignored, a, b) || (ignoredLayers[a.gameObject.layer] & 1 << b.gameObject.layer) != 0)
                         continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     float wa = Weight(ra), wb = Weight(rb), w = wa + wb;

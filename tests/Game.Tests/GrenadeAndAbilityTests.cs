@@ -21,6 +21,8 @@ public class GrenadeAndAbilityTests
         LevelBuilder.Parts p = LevelBuilder.Level();
         Player_ThrowGrenade thrower = p.localPlayer.GetComponent<Player_ThrowGrenade>();
         _LevelSettingsToPlayer hud = p.settings.GetComponent<_LevelSettingsToPlayer>();
+        Assert.True(hud.GrenadeHudSet.activeSelf);
+        Assert.Equal("3", hud.GrenadeText.text);
         Input.SetButton("ThrowGrenade", true);
         Engine.Run(0.3f);
         Assert.Equal(2, p.localPlayer.GetComponent<Player_PickupItems>().numOfGrenades);
@@ -82,6 +84,19 @@ public class GrenadeAndAbilityTests
         Explode(new Vector3(_distance, 1.15f, 5), "Player1");
         Assert.Equal(_health, p.otherPlayer.GetComponent<Player_Health>().health);
         Assert.Equal(_knockedOver, p.otherPlayer.GetComponent<PlayerMovement>().isKnockedOver);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void PlayerBehindAWallTakesNoDamageAndIsNotPushed()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level();
+        LevelBuilder.Equip(p.otherPlayer, "AK");
+        p.otherPlayer.transform.position = p.tower.transform.position;
+        Engine.Run(0.2f);
+        Explode(p.tower.transform.position + new Vector3(0, 1, -2.5f), "Player1");
+        Assert.Equal(100, p.otherPlayer.GetComponent<Player_Health>().health);
+        Assert.True(p.otherPlayer.GetComponent<Rigidbody>().velocity.magnitude < 1);
         Assert.Equal(0, Engine.ErrorCount);
     }
 

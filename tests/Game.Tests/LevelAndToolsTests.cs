@@ -130,20 +130,19 @@ public class LevelAndToolsTests
     [InlineData(3, 1, true, "Level1_Town_CTF")]
     [InlineData(4, 1, true, "")]
     [InlineData(6, 2, true, "Level1_Town_CTF")]
-    [InlineData(1, 1, false, "")]
+    [InlineData(2, 2, false, "")]
     public void PlayersNeededOnThePad(int _players, int _onPad, bool _server, string _scene)
     {
-        Engine.Reset();
+        LevelBuilder.Parts p = LevelBuilder.Level();
         NetworkServer.active = _server;
-        GameObject manager = LevelBuilder.NetworkManager();
         GameObject lobby = LevelBuilder.Lobby(new Vector3(0, 0, 20));
         for (int i = 0; i < _players; i++)
         {
-            GameObject player = new GameObject("Player" + i);
-            player.transform.position = i < _onPad ? new Vector3(0.5f, 0, 20) : new Vector3(3 * i, 0, 0);
-            player.AddComponent<Player_Team>();
+            GameObject player = i == 0 ? p.localPlayer : i == 1 ? p.otherPlayer : LevelBuilder.Player("Player" + (i + 1), 1 + i % 2, false, Vector3.zero);
+            player.transform.position = i < _onPad ? new Vector3(i - 0.5f, 0, 20) : new Vector3(3 * i, 0, 0);
+            LevelBuilder.Activate(player);
         }
-        LevelBuilder.Activate(manager, lobby);
+        LevelBuilder.Activate(lobby);
         Engine.Run(0.5f);
 
         Assert.Equal(_scene, NetworkManager.networkSceneName);
@@ -153,12 +152,13 @@ public class LevelAndToolsTests
     }
 
     [Theory]
-    [InlineData(2, "")]
-    [InlineData(3, "Level0_Lobby")]
-    public void PlayerConnectionMismatchReloadsLobby(int _connections, string _scene)
+    [InlineData(false, "")]
+    [InlineData(true, "Level0_Lobby")]
+    public void PlayerConnectionMismatchReloadsLobby(bool _connectionWithoutPlayer, string _scene)
     {
-        LevelBuilder.Parts p = LevelBuilder.Level();
-        p.networkManager.GetComponent<NetworkManager>().numPlayers = _connections;
+        LevelBuilder.Level();
+        if (_connectionWithoutPlayer)
+            ClientScene.AddPlayer(0);
         LevelBuilder.Activate(LevelBuilder.Lobby(new Vector3(50, 0, 50)));
         Engine.Run(29.9f, 0.1f);
         Assert.Equal("", NetworkManager.networkSceneName);

@@ -57,18 +57,15 @@ public class PhysicsJobTests
     }
 
     [Fact]
-    public void LevelBoundaryPushesAnEnteringBodyBackBy10()
+    public void LevelBoundaryPushesAnEnteringPlayerBackBy10Once()
     {
-        Engine.Reset();
-        LevelBuilder.Activate(LevelBuilder.LevelBoundary(new Vector3(0, 0, 3), new Vector3(0, 0, -1)));
-        GameObject crate = new GameObject("Crate");
-        crate.AddComponent<BoxCollider>();
-        Rigidbody rb = crate.AddComponent<Rigidbody>();
-        rb.mass = 50;
-        rb.useGravity = false;
-        rb.velocity = new Vector3(0, 0, 5);
-        Engine.Run(1);
-        Assert.Equal(-5, rb.velocity.z, 3);
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        LevelBuilder.Equip(p.otherPlayer, "AK");
+        LevelBuilder.Activate(LevelBuilder.LevelBoundary(new Vector3(0, 0, 8), new Vector3(0, 0, -1)));
+        Engine.Step(1 / 60f);
+        p.otherPlayer.transform.position = new Vector3(0, 0, 8);
+        Engine.Step(1 / 60f);
+        Assert.Equal(-10, p.otherPlayer.GetComponent<Rigidbody>().velocity.z, 0);
         Assert.Equal(0, Engine.ErrorCount);
     }
 

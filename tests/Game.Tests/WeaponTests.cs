@@ -134,13 +134,17 @@ public class WeaponTests
         Input.SetButton("Run", true);
         Hold("Fire1", 0.02f);
         GameObject rocket = GameObject.Find("Player10");
+        Player_Camera cam = p.localPlayer.GetComponent<Player_Camera>();
         float[] z = { rocket.transform.position.z, 0, 0 };
         for (int i = 1; i < 3; Engine.Step(1 / 60f))
             if (rocket.transform.position.z != z[i - 1])
                 z[i++] = rocket.transform.position.z;
         Assert.True(z[2] - z[1] > z[1] - z[0]);
+        Assert.True(p.localPlayer.GetComponent<Player_Weapon_Bazooka>().isReloading);
+        Assert.Same(rocket.GetComponent<Weapon_Rocket>().bulletCamTrans, cam.BulletCamTargetTrans);
         Engine.Run(0.5f);
         Assert.True(rocket == null);
+        Assert.True(cam.BulletCamTargetTrans == null);
         Assert.NotNull(GameObject.Find("GrenadeFX(Clone)"));
         Assert.Equal(0, Health(p.otherPlayer));
         Assert.True(p.otherPlayer.GetComponent<PlayerMovement>().isKnockedOver);
@@ -275,23 +279,27 @@ public class WeaponTests
     }
 
     [Fact]
-    public void BulletHitsReachItemBallAIAndCoopEnemyAndLiveRocket()
+    public void BulletHitsReachItemBleedingTargetBallAIAndCoopEnemyAndShootARocketDown()
     {
         LevelBuilder.Parts p = LevelBuilder.Level("None");
         LevelBuilder.Equip(p.otherPlayer, "AK");
         p.otherPlayer.GetComponent<Player_Weapon_AK>().ammoInClip = 12;
+        GameObject bleeding = LevelBuilder.BleedingTarget("Carcass1", new Vector3(-3, 0, 4));
         GameObject ai = LevelBuilder.AIPlayer("Bot1", new Vector3(3, 0, 4));
-        GameObject ball = Target("Ball1", "Ball", 6);
-        GameObject coop = Target("Coop1", "CoopEnemy", 9);
-        coop.AddComponent<AI_CoopEnemy>();
-        GameObject live = Target("LiveRocketBody", "LiveRocket", 12);
-        GameObject rocket = Object.Instantiate(p.otherPlayer.GetComponent<Player_Weapon_Bazooka>().bulletPrefab, new Vector3(30, 5, 0), Quaternion.Euler(new Vector3(-90, 0, 0)));
-        rocket.name = "LiveRocket1";
-        live.AddComponent<ShootLiveRocketOutOfAir>().RocketGM = rocket;
-        LevelBuilder.Activate(ai);
-        foreach (float x in new[] { -0.15f, 3, 6, 9, 12 })
+        GameObject ball = LevelBuilder.Ball("Ball1", new Vector3(6, 0, 4));
+        GameObject coop = LevelBuilder.CoopEnemy("Coop1", new Vector3(9, 0, 4));
+        LevelBuilder.Activate(bleeding, ai, ball, coop);
+        Engine.Step(1 / 60f);
+        GameObject rocket = Object.Instantiate(p.otherPlayer.GetComponent<Player_Weapon_Bazooka>().bulletPrefab, new Vector3(12, 1.45f, 4), Quaternion.Euler(Vector3.zero));
+        rocket.name = "Player21";
+        rocket.SetActive(true);
+        foreach (float x in new[] { -3, -0.15f, 3, 9, 12 })
             Shot(p, new Vector3(x, 1.45f, 1));
+        Shot(p, new Vector3(6, 0.11f, 1));
         Engine.Run(0.1f);
+
+        Assert.True(bleeding.GetComponent<Rigidbody>().velocity.z > 0);
+        Assert.NotNull(bleeding.GetComponentInChildren<Player_bloodHitEffect>());
 
         Assert.Equal("None", p.otherPlayer.GetComponent<Player_PickupItems>().EquipedItem);
         Assert.False(p.otherPlayer.GetComponent<Player_Weapon_AK>().weaponGM.activeSelf);
@@ -305,15 +313,5 @@ public class WeaponTests
         Assert.True(rocket == null);
         Assert.NotNull(GameObject.Find("GrenadeFX(Clone)"));
         Assert.Equal(0, Engine.ErrorCount);
-    }
-
-    static GameObject Target(string _name, string _tag, float _x)
-    {
-        GameObject g = new GameObject(_name);
-        g.transform.position = new Vector3(_x, 1.45f, 4);
-        g.AddComponent<Rigidbody>().useGravity = false;
-        g.AddComponent<BoxCollider>();
-        g.tag = _tag;
-        return g;
     }
 }

@@ -18,10 +18,14 @@ public class WorldRifleTests
     [Fact]
     public void Fire1ShootsTheWorldRifleReloadRefillsAndAimingTurnsTheLaserOn()
     {
-        LevelBuilder.Parts p = LevelBuilder.Level("None");
-        Weapon_M4 rifle = LevelBuilder.WorldRifle(p.localPlayer, false).GetComponent<Weapon_M4>();
+        LevelBuilder.Parts p = LevelBuilder.Level("RifleM4");
         Player_Shoot_secondAttempt shoot = p.localPlayer.GetComponent<Player_Shoot_secondAttempt>();
+        Weapon_M4 rifle = shoot.weaponM4Script;
         _LevelSettingsToPlayer hud = p.settings.GetComponent<_LevelSettingsToPlayer>();
+        Assert.True(hud.AmmoHudSet.activeSelf);
+        Assert.Equal("30", hud.ammoInClipText.text);
+        Assert.Equal("90", hud.ammoText.text);
+        float restZ = rifle.transform.position.z;
 
         Input.SetButton("Fire1", true);
         Engine.Step(1 / 60f);
@@ -30,7 +34,7 @@ public class WorldRifleTests
         Assert.NotNull(Object.FindObjectOfType<BulletShells>());
         Assert.True(shoot.isLerpingRecoil);
         Engine.Run(0.25f);
-        Assert.True(p.localPlayer.GetComponentInChildren<LineRenderer>().transform.parent.localPosition.z < -0.01f);
+        Assert.True(rifle.transform.position.z < restZ - 0.01f);
         Input.SetButton("Fire1", false);
         Engine.Run(0.2f);
         int fired = 30 - rifle.ammoInClip;

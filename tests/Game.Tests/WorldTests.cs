@@ -154,6 +154,47 @@ public class WorldTests
         Assert.Equal(_server, plane == null);
     }
 
+    [Fact]
+    public void PlaneFlownIntoTheBuildingIsWreckedAndLeavesItsPilotAndCamera()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        p.localPlayer.transform.position = new Vector3(15, 0, -15.5f);
+        Engine.Step(1 / 60f);
+        Input.SetKey(KeyCode.F4, true);
+        Engine.Step(1 / 60f);
+        Input.SetKey(KeyCode.F4, false);
+        Biplane plane = Object.FindObjectOfType<Biplane>();
+        Engine.Step(1 / 60f);
+        Assert.True((p.localPlayer.transform.position - plane.pilotPos.position).magnitude < 0.01f);
+        Assert.Same(plane.transform, p.localPlayer.transform.parent);
+
+        Engine.Run(2.5f);
+        Assert.True(plane == null);
+        Assert.True(p.building.GetComponent<Environment_BuildingBreakable>().brokenPiecesCount > 0);
+        Assert.True(p.localPlayer != null && p.localPlayer.transform.parent == null);
+        Assert.True(Camera.main != null);
+        Engine.Run(4f);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void BulletThroughTheRudderDamagesOnlyTheRudder()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        GameObject plane = LevelBuilder.Biplane(new Vector3(0, 0.1f, 30));
+        LevelBuilder.Activate(plane);
+        Engine.Step(1 / 60f);
+        Vector3 rudder = GameObject.Find("Biplane_TailRudder").transform.position;
+        GameObject bullet = p.localPlayer.GetComponent<Player_Weapon_M4>().bulletPrefab;
+        Object.Instantiate(bullet, rudder - new Vector3(3, 0, 0), Quaternion.LookRotation(new Vector3(1, 0, 0))).SetActive(true);
+        Engine.Run(0.2f);
+
+        Biplane b = plane.GetComponent<Biplane>();
+        Assert.Equal(1000 - b.BiplaneHealth, 100 - b.health_TailRudder);
+        Assert.True(b.health_TailRudder < 100);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
     [Theory]
     [InlineData(0.5f, true, true)]
     [InlineData(0.3f, true, false)]
