@@ -24,9 +24,6 @@ public class Player_PickupItems : NetworkBehaviour {
     [Command]
     public void CmdItemShotOutOfHands(string _playerName, Vector3 _force, Vector3 _hitPoint) {
         GameObject player = GameObject.Find(_playerName);
-        if (player == null) {
-            return;
-        }
         Player_PickupItems items = player.GetComponent<Player_PickupItems>();
         Player_ScriptsRef ps = player.GetComponent<Player_ScriptsRef>();
         GameObject dropPrefab = null;

@@ -9,7 +9,6 @@ public class Player_bloodHitEffect : MonoBehaviour {
             bubble.SetActive(true);
             Vector3 push = transform.forward + new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(0f, 1f), Random.Range(-0.5f, 0.5f));
             bubble.GetComponent<Rigidbody>().AddForce(push * _forceMultiplier, ForceMode.Impulse);
-            Destroy(bubble, 3f);
         }
     }
 }

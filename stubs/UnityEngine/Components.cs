@@ -63,30 +63,19 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        [NonSerialized] Dictionary<int, float> layerWeights = new Dictionary<int, float>();
-        [NonSerialized] Dictionary<AvatarIKGoal, (float posWeight, float rotWeight, Vector3 pos, Quaternion rot)> ik
-            = new Dictionary<AvatarIKGoal, (float, float, Vector3, Quaternion)>();
+        [NonSerialized] Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
 
-        public float lookAtWeight { get; private set; }
         public Vector3 lookAtPosition { get; private set; }
 
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight) => lookAtWeight = weight;
+        public void SetLayerWeight(int layerIndex, float weight) { }
+        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight) { }
         public void SetLookAtPosition(Vector3 lookAtPosition) => this.lookAtPosition = lookAtPosition;
-
-        (float posWeight, float rotWeight, Vector3 pos, Quaternion rot) Goal(AvatarIKGoal g)
-            => ik.TryGetValue(g, out var v) ? v : (0f, 0f, Vector3.zero, Quaternion.identity);
-
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) => ik[goal] = Goal(goal) with { posWeight = value };
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) => ik[goal] = Goal(goal) with { rotWeight = value };
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ik[goal] = Goal(goal) with { pos = goalPosition };
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => ik[goal] = Goal(goal) with { rot = goalRotation };
-        public float GetIKPositionWeight(AvatarIKGoal goal) => Goal(goal).posWeight;
-        public float GetIKRotationWeight(AvatarIKGoal goal) => Goal(goal).rotWeight;
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => Goal(goal).pos;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => Goal(goal).rot;
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ikPositions[goal] = goalPosition;
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
+        public Vector3 GetIKPosition(AvatarIKGoal goal) => ikPositions.TryGetValue(goal, out Vector3 p) ? p : Vector3.zero;
     }
 }

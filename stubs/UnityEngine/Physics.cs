@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Impulse = 1, VelocityChange = 2 }
 
     public abstract class Collider : Component
     {
@@ -99,13 +99,7 @@ namespace UnityEngine
         // Torque uses the mass in place of an inertia tensor.
         Vector3 Change(Vector3 f, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: return f * (Time.fixedDeltaTime / mass);
-                case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-                case ForceMode.Impulse: return f / mass;
-                default: return f;
-            }
+            return mode == ForceMode.Impulse ? f / mass : f;
         }
     }
 

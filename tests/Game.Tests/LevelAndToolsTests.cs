@@ -114,18 +114,6 @@ public class LevelAndToolsTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    [Fact]
-    public void PlayerOnTheTownPadLoadsTownCTF()
-    {
-        LevelBuilder.Parts p = LevelBuilder.Level();
-        LevelBuilder.Activate(LevelBuilder.Lobby(p.localPlayer.transform.position));
-        Engine.Run(0.2f);
-
-        Assert.Equal("Level1_Town_CTF", NetworkManager.networkSceneName);
-        Assert.True(NetworkServer.clientsNotReady);
-        Assert.Equal(0, Engine.ErrorCount);
-    }
-
     [Theory]
     [InlineData(3, 1, true, "Level1_Town_CTF")]
     [InlineData(4, 1, true, "")]

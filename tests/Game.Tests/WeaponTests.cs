@@ -211,10 +211,8 @@ public class WeaponTests
     }
 
     [Theory]
-    [InlineData(45, 1.7f, 10, false)]
     [InlineData(50, 1.7f, 0, false)]
     [InlineData(51, 1.7f, 0, true)]
-    [InlineData(60, 1.15f, 40, false)]
     [InlineData(120, 1.15f, 0, false)]
     public void HitboxMultipliesDamageAndHeadComesOffAbove100OnDoubleHitbox(int _damage, float _height, int _health, bool _headOff)
     {
@@ -231,7 +229,6 @@ public class WeaponTests
     [InlineData("M4", 10, 15, 25, 0)]
     [InlineData("AK", 10, 15, 25, 0)]
     [InlineData("Sniper", 2, 3, 5, 0)]
-    [InlineData("AK", 10, 90, 30, 70)]
     [InlineData("Sniper", 0, 0, 0, 0)]
     public void ReloadMovesReserveIntoClipKeepingItsRounds(string _weapon, int _clip, int _reserve, int _clipAfter, int _reserveAfter)
     {

@@ -76,31 +76,23 @@ public class WorldTests
     }
 
     [Fact]
-    public void ShotTreeFalls()
+    public void ShotTreeFallsOnceWhenHealth100IsGone()
     {
         LevelBuilder.Parts p = LevelBuilder.Level();
-        p.localPlayer.GetComponent<Player_Shoot_secondAttempt>().CmdDamageTree("Tree1", 100);
-        Engine.Run(0.5f);
-
-        Assert.True(p.tree.transform.up.y < 0.8f);
-        Assert.Equal(0, Engine.ErrorCount);
-    }
-
-    [Fact]
-    public void TreeFallsOnceWhenHealth100IsGone()
-    {
-        LevelBuilder.Parts p = LevelBuilder.Level();
-        Environment_Tree tree = p.tree.GetComponent<Environment_Tree>();
+        Player_Shoot_secondAttempt shoot = p.localPlayer.GetComponent<Player_Shoot_secondAttempt>();
         Rigidbody rb = p.tree.GetComponent<Rigidbody>();
-        tree.DamageTree(99);
+        shoot.CmdDamageTree("Tree1", 99);
         Assert.True(rb.isKinematic);
-        tree.DamageTree(1);
+        shoot.CmdDamageTree("Tree1", 1);
         Vector3 spin = rb.angularVelocity;
-        tree.DamageTree(50);
+        shoot.CmdDamageTree("Tree1", 50);
 
         Assert.False(rb.isKinematic);
         Assert.True(spin.magnitude > 0);
         Assert.True(spin == rb.angularVelocity);
+        Engine.Run(0.5f);
+        Assert.True(p.tree.transform.up.y < 0.8f);
+        Assert.Equal(0, Engine.ErrorCount);
     }
 
     [Fact]
