@@ -134,6 +134,26 @@ public class WorldRifleTests
     }
 
     [Fact]
+    public void M4BulletKillsACoopEnemyAndCountsItOnce()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        GameObject coop = LevelBuilder.CoopEnemy("Coop1", new Vector3(0, 0, 3));
+        LevelBuilder.Activate(coop);
+        GameObject bullet = LevelBuilder.WorldRifle(p.localPlayer, false).GetComponent<Weapon_M4>().m4BulletPrefab;
+
+        for (int i = 0; i < 2; i++)
+        {
+            Fire(bullet, new Vector3(0, 1.2f, 1));
+            Engine.Run(0.2f);
+        }
+
+        Assert.True(coop.GetComponent<AI_CoopEnemy>().isDead);
+        Assert.Equal("1", p.settings.GetComponent<_LevelSettingsToPlayer>().COOP_EnemiesKilledText.text);
+        Assert.Equal(100, p.otherPlayer.GetComponent<Player_Health>().health);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
     public void PlayerBulletDamagesTheHitPlayerByTheShootersDamage()
     {
         LevelBuilder.Parts p = LevelBuilder.Level("None");
