@@ -89,7 +89,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
         // One step (14 m) of ray per iteration, so nothing between steps is skipped.
         if (Physics.Raycast(transform.position, transform.forward, out _hit, bulletIterDist * bulletSpeed, mask))
         {
-            if (_hit.collider.tag == "PlayerHitboxes")
+            if (!bulletHasHit && _hit.collider.tag == "PlayerHitboxes")
             {															
                 Player_Hitboxes _hitboxScript = _hit.collider.GetComponent<Player_Hitboxes>();
                 string uIdentityShootee = _hitboxScript.playerID.transform.name;
@@ -106,7 +106,7 @@ public class Biplane_PlayerBullet : MonoBehaviour
                 transform.position = _hit.point;
                 bulletHasHit = true;
             }
-            if (_hit.collider.tag == "AIHitboxes")
+            if (!bulletHasHit && _hit.collider.tag == "AIHitboxes")
             {
                 
                 // AI dies locally right away and the kill is also sent to the server.
@@ -254,12 +254,13 @@ public class Biplane_PlayerBullet : MonoBehaviour
         // 1/14 s between steps.
         yield return new WaitForSeconds(bulletIterWait / bulletSpeed);
 
-        // Destroy is deferred to the end of the frame, so IterateBullet below still starts one
-        // more coroutine.
+        // Destroy is deferred to the end of the frame, so the chain stops here rather than start
+        // one more coroutine.
         if(bulletDist > maxBulletDist)
         {
             Destroy(gameObject);
             Destroy(bulletTracer);
+            yield break;
         }
 
         IterateBullet();

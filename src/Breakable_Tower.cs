@@ -45,8 +45,6 @@ public class Breakable_Tower : NetworkBehaviour {
     [ClientRpc]
     private void RpcBreakTower()
     {
-        // Looked up by scene name, so it always acts on the object named "Breakable tower",
-        // whichever tower got the damage.
-        GameObject.Find("Breakable tower").GetComponent<Breakable_Tower>().BreakTower();
+        BreakTower();
     }
 }

@@ -92,7 +92,7 @@ public class Lobby_LevelLoader : NetworkBehaviour {
             // Clients are marked not ready before the scene change, so they don't act on the old
             // scene.
             NetworkServer.SetAllClientsNotReady();
-            CmdServerChangeLevel("Level1_Town_CTF");
+            netManagerScript.ServerChangeScene("Level1_Town_CTF");
             // Blocks repeat loads while the scene change is in progress.
             isLoadingLevel = true;
         }

@@ -81,7 +81,7 @@ public class Player_Bullet : MonoBehaviour
         RaycastHit _hit;
         if (Physics.Raycast(transform.position, transform.forward, out _hit, bulletIterDist * bulletSpeed, mask))
         {
-            if (_hit.collider.tag == "PlayerHitboxes")
+            if (!bulletHasHit && _hit.collider.tag == "PlayerHitboxes")
             {
                 _hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, _hit.point, ForceMode.Impulse);
 
@@ -151,6 +151,7 @@ public class Player_Bullet : MonoBehaviour
         {
             Destroy(this.gameObject);
             Destroy(bulletTracer);
+            yield break;
         }
 
         IterateBullet();

@@ -100,7 +100,10 @@ public class Player_PogoStick : NetworkBehaviour {
     [ClientRpc]
     void RpcPogoSound(float _volume)
     {
-        PlaySound(_volume);
+        if (!isLocalPlayer)
+        {
+            PlaySound(_volume);
+        }
     }
     void PlaySound(float _volume)
     {

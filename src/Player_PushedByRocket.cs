@@ -159,6 +159,7 @@ public class Player_PushedByRocket : NetworkBehaviour
     public void ExplodePushRocket(string _nameOfPlayerWhoShotRocket)
     {
         isPlayerBeingPushedByRocket = false;
+        CancelInvoke("RayCastForWallToCrashInto");
         if (isLocalPlayer)
         {
             pScripts.playerBazookaScript.CmdExplode(pushRocketGM.transform.position, string.Empty, _nameOfPlayerWhoShotRocket);

@@ -275,7 +275,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			playerFaceAnimScript.PlayFaceAnimCall("Angry", 0.7f);
 
 			// visuals
-			if (weaponAK47Script.ammo > 0)
+			if (weaponAK47Script.ammoInClip > 0)
 			{
 				playerHelmetWobbleScript.WobbleHelmet();
 				isLerpingRecoil = true;

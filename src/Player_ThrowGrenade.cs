@@ -139,13 +139,19 @@ public class Player_ThrowGrenade : NetworkBehaviour {
 	//Explodive belt grenade
 	[Command]
 	public void CmdExplodeBletGrenade(string _nameOfPlayerWhoThrewThisGrenade, string _NameOfGrenadeOwner){
+		GameObject owner = GameObject.Find (_NameOfGrenadeOwner);
+		if (owner == null || owner.GetComponent<Player_PickupItems> ().numOfGrenades <= 0) {
+			return;
+		}
+		owner.GetComponent<Player_PickupItems> ().numOfGrenades = owner.GetComponent<Player_PickupItems> ().numOfGrenades - 1;
+
 		GameObject.Find (_NameOfGrenadeOwner).GetComponent<Player_ThrowGrenade> ().RpcExplodeBletGrenade ();
 
 		Vector3 pos = GameObject.Find (_NameOfGrenadeOwner).GetComponent<Player_ThrowGrenade> ().BeltGrenade1.transform.position;
 
 		GameObject grenade = (GameObject)Instantiate (liveGrenadeOnServerPrefab, pos, Quaternion.Euler (Vector3.zero));
 
-		grenade.GetComponent<Weapon_LiveGrenade> ().nameOfPlayerThatThrewMe = _nameOfPlayerWhoThrewThisGrenade;
+		grenade.GetComponent<Weapon_LiveGrenade> ().nameOfPlayerThatThrewMe = transform.name;
 		grenade.GetComponent<Weapon_LiveGrenade> ().isExplodingBeltGrenade = true;
 
 		NetworkServer.Spawn (grenade);
@@ -158,7 +164,9 @@ public class Player_ThrowGrenade : NetworkBehaviour {
 			pScripts.levelSettingsToPlayerScript.ToolTip ("A grenade on your belt was shot!", 4f, 1);
 		}
 
-		pScripts.playerPickupItemsScript.numOfGrenades = pScripts.playerPickupItemsScript.numOfGrenades - 1;
+		if (!isServer) {
+			pScripts.playerPickupItemsScript.numOfGrenades = pScripts.playerPickupItemsScript.numOfGrenades - 1;
+		}
 
 	}
 

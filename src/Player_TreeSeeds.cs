@@ -28,6 +28,9 @@ public class Player_TreeSeeds : NetworkBehaviour {
 	//Commands
 	[Command]
 	void CmdThrowTreeSeed(){
+		if (pScripts.playerPickupItemsScript.numOfTreeSeeds <= 0) {
+			return;
+		}
 		pScripts.playerPickupItemsScript.numOfTreeSeeds = pScripts.playerPickupItemsScript.numOfTreeSeeds - 1;
 
 		GameObject seed = (GameObject)Instantiate (treeSeedPrefab, pScripts.playerMovementScript.WeaponHolder.transform.position + pScripts.playerMovementScript.WeaponHolder.transform.forward * 0.7f, transform.rotation);

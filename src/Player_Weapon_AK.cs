@@ -253,10 +253,13 @@ public class Player_Weapon_AK : NetworkBehaviour {
 			CmdReloadStart();
 
 			pScripts.playerCamScript.ResetCamTargetTrans();
+			LaserSight(false);
+			CmdLaserSight(false);
 			isZoomed = false;
 			if(ammo <= 0) {
 				pScripts.levelSettingsToPlayerScript.ammoText.text = ammo + "";
-				pScripts.levelSettingsToPlayerScript.ammoInClipText.text.ToString();
+				pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip + "";
+				hasStartedReload = true;
 				return;
 			}
 		}
@@ -280,6 +283,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 		weaponGM.transform.parent = weaponGMStartParrent;
 		weaponGM.transform.localPosition = weaponGMStartLocalPos;
 		weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+		hasStartedReload = false;
 		
 		if (isLocalPlayer) {
 			CmdReloadFinished();
@@ -305,7 +309,6 @@ public class Player_Weapon_AK : NetworkBehaviour {
 			
 			isReloading = false;
 			reloadStartTime = 0;
-			hasStartedReload = false;
 			isReadyToShoot = true;
 		}
 	}

@@ -286,7 +286,8 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
             if (ammo <= 0)
             {
                 pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString();
-                pScripts.levelSettingsToPlayerScript.ammoInClipText.text.ToString();
+                pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString();
+                hasStartedReload = true;
                 return;
             }
         }
@@ -317,6 +318,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
         weaponGM.transform.parent = weaponGMStartParrent;
         weaponGM.transform.localPosition = weaponGMStartLocalPos;
         weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+        hasStartedReload = false;
 
         if (isLocalPlayer)
         {
@@ -343,7 +345,6 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
 
             isReloading = false;
             reloadStartTime = 0f;
-            hasStartedReload = false;
 
             isReadyToShoot = true;
         }
@@ -630,7 +631,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
                 string id = col.transform.name;
                 
                 int dmg = Mathf.RoundToInt(50 / Vector3.Distance(col.gameObject.transform.position, explosionPOS));
-                GameObject.Find(this.gameObject.name).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(id, dmg);
+                GameObject.Find(id).GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(dmg);
                 col.attachedRigidbody.AddExplosionForce(220, explosionPOS, RadiusOfSphere, 0.0f, ForceMode.Impulse);
             }
 

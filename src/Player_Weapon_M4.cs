@@ -269,11 +269,13 @@ public class Player_Weapon_M4 : NetworkBehaviour {
             CmdReloadStart();
 
             pScripts.playerCamScript.ResetCamTargetTrans();
+            LaserSight(false);
             isZoomed = false;
 
             if (ammo <= 0) {
                 pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString();//update this before finishing ie aoid it being negative and not updating;)
-                pScripts.levelSettingsToPlayerScript.ammoInClipText.text.ToString();//update this before finishing ie aoid it being negative and not updating;)
+                pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString();//update this before finishing ie aoid it being negative and not updating;)
+                hasStartedReload = true;
                 return;//break here so we dont play the sounds or anims
             }
         }
@@ -301,6 +303,7 @@ public class Player_Weapon_M4 : NetworkBehaviour {
 
         //them play the the end reload sound
         PlayReloadSound(2);
+        hasStartedReload = false;
         //sounds and anim end
         if (isLocalPlayer) {
             CmdReloadFinished();
@@ -327,7 +330,6 @@ public class Player_Weapon_M4 : NetworkBehaviour {
 
             isReloading = false;
             reloadStartTime = 0;
-            hasStartedReload = false;
             isReadyToShoot = true;
         }
     }

@@ -262,7 +262,8 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 				isZoomed = false;
 				if (ammo <= 0) {
 					pScripts.levelSettingsToPlayerScript.ammoText.text = ammo.ToString ();
-					pScripts.levelSettingsToPlayerScript.ammoInClipText.text.ToString ();
+					pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip.ToString ();
+					hasStartedReload = true;
 					return;
 				}
 			}
@@ -287,6 +288,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 		weaponGM.transform.parent = weaponGMStartParrent;
 		weaponGM.transform.localPosition = weaponGMStartLocalPos;
 		weaponGM.transform.localEulerAngles = weaponGMStartLocalEulerRot;
+		hasStartedReload = false;
 
 		if (isLocalPlayer) {
 			
@@ -314,7 +316,6 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 
 			isReloading = false;
 			reloadStartTime = 0f;
-			hasStartedReload = false;
 			isReadyToShoot = true;
 		}
 	}

@@ -438,7 +438,7 @@ public class Weapon_Bullet : MonoBehaviour {
 
 	 //New for walls
 	void RayCastExitHole() {
-		if(bulletHitCount == bulletHitCountMax) {
+		if(bulletHitCount == bulletHitCountMax || isServerBullet) {
 			return;
 		}
 		RaycastHit hit;

@@ -160,7 +160,7 @@ public class Weapon_LiveGrenade : NetworkBehaviour
             }
 
 
-            if (!hasHit)
+            if (!hasHit && h.tag != "BBreakPiece" && h.tag != "Vehicle")
             {
                 if (h.attachedRigidbody != null)
                 {
@@ -190,9 +190,9 @@ public class Weapon_LiveGrenade : NetworkBehaviour
                 string inGameObjectNameINeed = h.transform.name;
                 int damageToDeal =
                 Mathf.RoundToInt(50 / Vector3.Distance(h.gameObject.transform.position, transform.position));
-                // Vehicle damage (50 / distance) goes through the thrower's command, keyed by the
-                // hit object's name.
-                GameObject.Find(nameOfPlayerThatThrewMe).GetComponent<Player_Shoot_secondAttempt>().CmdTellServerBiplaneWasShot(inGameObjectNameINeed, damageToDeal);
+                // Vehicle damage (50 / distance) is dealt here on the server to the part found by
+                // the hit object's name.
+                GameObject.Find(inGameObjectNameINeed).GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(damageToDeal);
 
 
                 h.attachedRigidbody.AddExplosionForce(100.0f, gameObject.transform.position, explotionRadius, 0.0f, ForceMode.VelocityChange);

@@ -80,7 +80,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
     {
         if ((Physics.Raycast(transform.position, transform.forward, out RaycastHit hit, bulletIterDist * bulletSpeed, mask)))
         {
-            if (hit.collider.tag == "PlayerHitboxes")
+            if (!bulletHasHit && hit.collider.tag == "PlayerHitboxes")
             {
                 Player_Hitboxes health = hit.collider.GetComponent<Player_Hitboxes>();
                 string hitEnemy = health.playerID.transform.name;
@@ -104,14 +104,14 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 transform.position = hit.point;
                 bulletHasHit = true;
             }
-            if (hit.collider.tag == "AIHitboxes")
+            if (!bulletHasHit && hit.collider.tag == "AIHitboxes")
             {
                 hit.collider.GetComponent<Player_Hitboxes>().playerID.GetComponent<AI_Player_Death>().AIPlayerDie((50 * transform.forward) / 3, 0);
                 ShootersPlayerScript.CmdShootAIPlayer(hit.collider.GetComponent<Player_Hitboxes>().playerID.transform.name, (50 * transform.forward) / 3, 0);
                 transform.position = hit.point;
                 bulletHasHit = true;
             }
-            if (hit.collider.tag == "CoopEnemy") 
+            if (!bulletHasHit && hit.collider.tag == "CoopEnemy")
             {
                 _LevelSettingsToPlayer LevelSettingsToPlayer = FindObjectOfType<_LevelSettingsToPlayer>();
                 // The SyncVar count is raised by one from the current value.
@@ -225,6 +225,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
         {
             Destroy(gameObject);
             Destroy(bulletTracer);
+            yield break;
         }
         // Recurses through a new coroutine each step even after a hit; destruction ends the chain.
         IterateBullet();

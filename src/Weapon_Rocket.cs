@@ -92,7 +92,7 @@ public class Weapon_Rocket : MonoBehaviour
                 }
                 if (hit.collider.CompareTag("Vehicle"))
                 {
-                    pScripts.playerBazookaScript.CmdExplode(transform.position,transform.name, pScripts.name);
+                    pScripts.playerBazookaScript.CmdExplode(hit.point,transform.name, pScripts.name);
                     // Marks the rocket as exploded so Update does not send a second explosion for
                     // the same hit.
                     isExploded = true;

@@ -276,6 +276,8 @@ namespace UnityEngine
             else
                 invokes.Add(new Invocation { owner = mb, name = _name, due = now + _time, rate = _rate });
         }
+
+        internal static void CancelInvoke(MonoBehaviour mb, string _name) => invokes.RemoveAll(i => i.owner == (object)mb && i.name == _name);
     }
 
     public sealed class Coroutine

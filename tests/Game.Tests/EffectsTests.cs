@@ -76,8 +76,11 @@ public class EffectsTests
     public void TowerBreaksAt200DamageAndItsWallsFallAndGoAfter20s()
     {
         LevelBuilder.Parts p = LevelBuilder.Level("None");
-        Breakable_Tower tower = p.tower.GetComponent<Breakable_Tower>();
-        Rigidbody[] walls = p.tower.GetComponentsInChildren<Rigidbody>();
+        GameObject second = LevelBuilder.BreakableTower(new Vector3(-25, 0, 10));
+        LevelBuilder.Activate(second);
+        Engine.Step(0.02f);
+        Breakable_Tower tower = second.GetComponent<Breakable_Tower>();
+        Rigidbody[] walls = second.GetComponentsInChildren<Rigidbody>();
         tower.TowerTakeDamage(150);
         tower.TowerTakeDamage(49);
         Engine.Step(0.02f);
@@ -85,6 +88,7 @@ public class EffectsTests
         tower.TowerTakeDamage(1);
         Engine.Step(0.02f);
         Assert.All(walls, w => Assert.True(!w.isKinematic && w.GetComponent<FixedJoint>() == null));
+        Assert.All(p.tower.GetComponentsInChildren<Rigidbody>(), w => Assert.True(w.isKinematic));
         Engine.Run(19.9f);
         Assert.All(walls, w => Assert.True(w != null));
         Engine.Run(0.2f);

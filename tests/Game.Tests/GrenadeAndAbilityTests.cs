@@ -127,6 +127,13 @@ public class GrenadeAndAbilityTests
         Assert.Equal("A grenade on your belt was shot!", p.settings.GetComponent<_LevelSettingsToPlayer>().toolTipText.text);
         Assert.NotNull(GameObject.Find("GrenadeFX(Clone)"));
         Assert.Equal(0, p.localPlayer.GetComponent<Player_Health>().health);
+
+        Engine.Run(2f);
+        p.localPlayer.GetComponent<Player_PickupItems>().numOfGrenades = 0;
+        p.otherPlayer.GetComponent<Player_ThrowGrenade>().CmdExplodeBletGrenade("Player2", "Player1");
+        Engine.Run(0.2f);
+        Assert.Equal(0, p.localPlayer.GetComponent<Player_PickupItems>().numOfGrenades);
+        Assert.Null(Object.FindObjectOfType<Weapon_LiveGrenade>());
         Assert.Equal(0, Engine.ErrorCount);
     }
 

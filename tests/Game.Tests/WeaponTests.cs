@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -34,7 +35,15 @@ public class WeaponTests
             return _player.GetComponent<Player_Weapon_M4>();
         if (_weapon == "AK")
             return _player.GetComponent<Player_Weapon_AK>();
+        if (_weapon == "Bazooka")
+            return _player.GetComponent<Player_Weapon_Bazooka>();
         return _player.GetComponent<Player_Weapon_Sniper>();
+    }
+
+    // A command that another client's copy of _script sends to the server.
+    static void Command(object _script, string _name)
+    {
+        _script.GetType().GetMethod(_name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_script, null);
     }
 
     [Fact]
@@ -158,6 +167,20 @@ public class WeaponTests
     }
 
     [Fact]
+    public void RocketExplodesWhereItHitsAVehicle()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        GameObject plane = LevelBuilder.Biplane(new Vector3(0, 0, 25));
+        LevelBuilder.Activate(plane);
+        Engine.Run(1f);
+        Object.Instantiate(p.localPlayer.GetComponent<Player_Weapon_Bazooka>().bulletPrefab, new Vector3(0, 1.5f, 8), Quaternion.Euler(Vector3.zero)).SetActive(true);
+        Engine.Run(4f);
+        Assert.True(GameObject.Find("GrenadeFX(Clone)").transform.position.z > 22);
+        Assert.True(plane.GetComponent<Biplane>().BiplaneHealth < 500);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
     public void RocketHittingNearbyPlayerCarriesThemAndExplodesAfterSevenSecondsEveryRide()
     {
         LevelBuilder.Parts p = LevelBuilder.Level("None");
@@ -242,6 +265,43 @@ public class WeaponTests
         Assert.Equal(_clipAfter.ToString(), Settings(p).ammoInClipText.text);
         Assert.Equal(_reserveAfter.ToString(), Settings(p).ammoText.text);
         Assert.Equal(_clipAfter, (int)gun.ammoInClip);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void M4ReloadWithNoReserveLetsTheZoomHold()
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        Player_Weapon_M4 m4 = p.localPlayer.GetComponent<Player_Weapon_M4>();
+        Player_Camera cam = p.localPlayer.GetComponent<Player_Camera>();
+        m4.ammoInClip = 0;
+        m4.ammo = 0;
+        LevelBuilder.Equip(p.localPlayer, "M4");
+        Hold("Fire1", 0.1f);
+        Hold("Fire2", 0.1f);
+        Engine.Run(0.5f);
+        Assert.True(m4.isReloading);
+        Assert.Equal(cam.CamZoomFOV, cam.cam_fov_target);
+        Assert.Equal("0", Settings(p).ammoInClipText.text);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Theory]
+    [InlineData("M4")]
+    [InlineData("AK")]
+    [InlineData("Sniper")]
+    [InlineData("Bazooka")]
+    public void AnotherPlayersSecondReloadShowsOnThisCopy(string _weapon)
+    {
+        LevelBuilder.Parts p = LevelBuilder.Level("None");
+        dynamic gun = Gun(p.otherPlayer, _weapon);
+        Transform hand = p.otherPlayer.GetComponent<Player_ThrowGrenade>().grenadeInHandTrans;
+        Command(gun, "CmdReloadStart");
+        Assert.Same(hand, gun.weaponGM.transform.parent);
+        Command(gun, "CmdReloadFinished");
+        Assert.NotSame(hand, gun.weaponGM.transform.parent);
+        Command(gun, "CmdReloadStart");
+        Assert.Same(hand, gun.weaponGM.transform.parent);
         Assert.Equal(0, Engine.ErrorCount);
     }
 

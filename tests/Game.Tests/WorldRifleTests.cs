@@ -153,16 +153,21 @@ public class WorldRifleTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    [Fact]
-    public void PlayerBulletDamagesTheHitPlayerByTheShootersDamage()
+    [Theory]
+    [InlineData("Player", 30f, 83)]
+    [InlineData("Biplane", 15f, 10)]
+    public void PlayerAndBiplaneBulletsDamageTheHitPlayerOnce(string _bullet, float _z, int _health)
     {
         LevelBuilder.Parts p = LevelBuilder.Level("None");
+        p.otherPlayer.transform.position = new Vector3(0, 0, _z);
+        Engine.Step(1 / 60f);
 
-        Fire(LevelBuilder.PlayerBulletPrefab(p.localPlayer), new Vector3(0, 1.2f, 1));
-        Engine.Run(0.2f);
+        Fire(_bullet == "Player" ? LevelBuilder.PlayerBulletPrefab(p.localPlayer) : LevelBuilder.BiplanePlayerBulletPrefab(p.localPlayer), new Vector3(0, 1.2f, 1));
+        Engine.Run(0.5f);
 
-        Assert.Equal(83, p.otherPlayer.GetComponent<Player_Health>().health);
+        Assert.Equal(_health, p.otherPlayer.GetComponent<Player_Health>().health);
         Assert.Null(Object.FindObjectOfType<Player_Bullet>());
+        Assert.Null(Object.FindObjectOfType<Biplane_PlayerBullet>());
         Assert.Equal(0, Engine.ErrorCount);
     }
 
