@@ -160,8 +160,8 @@ public class Biplane_PlayerBullet : MonoBehaviour
                     ShootersPlayerScript.CmdBreakableObjectGeneric(_hit.collider.name, (doDamageOf * 2), 0);
 
 
-                    GameObject _bulletHolePrefab = (GameObject)Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
-                    GameObject _ImpactFragmentsPrefab = (GameObject)Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                    GameObject _bulletHolePrefab = Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                    GameObject _ImpactFragmentsPrefab = Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
 
                     // Parented before its local position is read, so the position sent is relative
                     // to the hit collider.
@@ -219,8 +219,8 @@ public class Biplane_PlayerBullet : MonoBehaviour
 
                         // Every remaining tag, including vehicles and static scenery, gets a
                         // bullet hole and fragments.
-                        GameObject _bulletHolePrefab = (GameObject)Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
-                        GameObject _ImpactFragmentsPrefab = (GameObject)Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                        GameObject _bulletHolePrefab = Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                        GameObject _ImpactFragmentsPrefab = Instantiate(ImpactFragmentsBiplanePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
 
                         _bulletHolePrefab.transform.parent = _hit.collider.transform;
 

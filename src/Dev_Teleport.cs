@@ -107,26 +107,26 @@ public class Dev_Teleport : NetworkBehaviour
         // All five weapons spawn at the same point, 1 m in front of the player.
         if (_items == "Weapons")
         {
-            GameObject droppedItem = (GameObject)Instantiate(pScripts.playerPickupItemsScript.dropBazookaGM, transform.position + (transform.forward * 1), transform.rotation);
+            GameObject droppedItem = Instantiate(pScripts.playerPickupItemsScript.dropBazookaGM, transform.position + (transform.forward * 1), transform.rotation);
             NetworkServer.Spawn(droppedItem);
 
-            droppedItem = (GameObject)Instantiate(pScripts.playerPickupItemsScript.dropGrenadeGM, transform.position + (transform.forward * 1), transform.rotation);
+            droppedItem = Instantiate(pScripts.playerPickupItemsScript.dropGrenadeGM, transform.position + (transform.forward * 1), transform.rotation);
             NetworkServer.Spawn(droppedItem);
 
-            droppedItem = (GameObject)Instantiate(pScripts.playerPickupItemsScript.dropAKGM, transform.position + (transform.forward * 1), transform.rotation);
+            droppedItem = Instantiate(pScripts.playerPickupItemsScript.dropAKGM, transform.position + (transform.forward * 1), transform.rotation);
             NetworkServer.Spawn(droppedItem);
 
-            droppedItem = (GameObject)Instantiate(pScripts.playerPickupItemsScript.dropM4GM, transform.position + (transform.forward * 1), transform.rotation);
+            droppedItem = Instantiate(pScripts.playerPickupItemsScript.dropM4GM, transform.position + (transform.forward * 1), transform.rotation);
             NetworkServer.Spawn(droppedItem);
 
-            droppedItem = (GameObject)Instantiate(pScripts.playerPickupItemsScript.dropSniperGM, transform.position + (transform.forward * 1), transform.rotation);
+            droppedItem = Instantiate(pScripts.playerPickupItemsScript.dropSniperGM, transform.position + (transform.forward * 1), transform.rotation);
             NetworkServer.Spawn(droppedItem);
         }
 
         if(_items == "Biplane")
         {
             // Spawns 15 m above the player with 15 m/s forward velocity.
-            GameObject biplanePrefab = (GameObject)Instantiate(pScripts.levelSettingsToPlayerScript.biplanePrefab, transform.position + (transform.up * 15), transform.rotation);
+            GameObject biplanePrefab = Instantiate(pScripts.levelSettingsToPlayerScript.biplanePrefab, transform.position + (transform.up * 15), transform.rotation);
             biplanePrefab.GetComponent<Rigidbody>().velocity = transform.forward * 15;
             // The player is moved to the new biplane's pilot position and given the same speed
             // before the spawn.
@@ -138,7 +138,7 @@ public class Dev_Teleport : NetworkBehaviour
 
         if(_items == "Ostrich")
         {
-            GameObject droppedItem = (GameObject)Instantiate(pScripts.levelSettingsToPlayerScript.OstrichPrefab, transform.position + (transform.up * 1), transform.rotation);
+            GameObject droppedItem = Instantiate(pScripts.levelSettingsToPlayerScript.OstrichPrefab, transform.position + (transform.up * 1), transform.rotation);
             // The player is placed at the new ostrich's attach point before the spawn.
             transform.position = droppedItem.GetComponent<Animal_Ostrich>().playterAttachTrans.position;
             NetworkServer.Spawn(droppedItem);
@@ -147,7 +147,7 @@ public class Dev_Teleport : NetworkBehaviour
         if(_items == "ParaCrate")
         {
             // Drops 10 m above and 5 m in front of the player.
-            GameObject droppedItem = (GameObject)Instantiate(pScripts.levelSettingsToPlayerScript.ParaCratePrefab, transform.position + (transform.up * 10) + (transform.forward * 5), transform.rotation);
+            GameObject droppedItem = Instantiate(pScripts.levelSettingsToPlayerScript.ParaCratePrefab, transform.position + (transform.up * 10) + (transform.forward * 5), transform.rotation);
             NetworkServer.Spawn(droppedItem);
         }
     }

@@ -120,8 +120,8 @@ public class Player_Bullet : MonoBehaviour
                     _hit.rigidbody.AddForceAtPosition(50 * transform.forward, _hit.point, ForceMode.Impulse);
                 }
 
-                GameObject bulletHolePrefab = (GameObject)Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
-                GameObject _ImpactFragmentsPrefab = (GameObject)Instantiate(ImpactFragmentsPrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                GameObject bulletHolePrefab = Instantiate(BulletHolePrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
+                GameObject _ImpactFragmentsPrefab = Instantiate(ImpactFragmentsPrefab, _hit.point, Quaternion.LookRotation(_hit.normal));
 
                 bulletHolePrefab.transform.parent = _hit.collider.transform;
                 ShootersPlayerScript.CmdBulletHoles(bulletHolePrefab.transform.localPosition, _hit.normal, _hit.collider.transform.name, true);

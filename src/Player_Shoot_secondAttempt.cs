@@ -1156,7 +1156,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		}
 
-		GameObject metalHitEffect = (GameObject)Instantiate(metalHitEffectPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
+		GameObject metalHitEffect = Instantiate(metalHitEffectPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
 
 	}
 
@@ -1192,11 +1192,11 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			if (_playSound)
 			{
-				GameObject bulletHole = (GameObject)Instantiate (BulletHolePrefab, _bulletHolePos, Quaternion.LookRotation (_bulletHoleNormal));
+				GameObject bulletHole = Instantiate (BulletHolePrefab, _bulletHolePos, Quaternion.LookRotation (_bulletHoleNormal));
 				bulletHole.transform.parent = objHit.transform;
 				bulletHole.transform.localPosition = _bulletHolePos;
 
-				GameObject impactFragment = (GameObject)Instantiate (ImpactFragmentsPrefab, bulletHole.transform.position, Quaternion.LookRotation (_bulletHoleNormal));
+				GameObject impactFragment = Instantiate (ImpactFragmentsPrefab, bulletHole.transform.position, Quaternion.LookRotation (_bulletHoleNormal));
 
 				// rn the randomizer for impactFragment is the same as for regular bullethole, for now
 				float randomSize = UnityEngine.Random.Range (0.8f, 1.2f);
@@ -1209,11 +1209,11 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			} 
 			else 
 			{
-				GameObject bulletHoleNS = (GameObject)Instantiate (BulletHoleNoSoundPrefab, _bulletHolePos, Quaternion.LookRotation (_bulletHoleNormal));
+				GameObject bulletHoleNS = Instantiate (BulletHoleNoSoundPrefab, _bulletHolePos, Quaternion.LookRotation (_bulletHoleNormal));
 				bulletHoleNS.transform.parent = objHit.transform;
 				bulletHoleNS.transform.localPosition = _bulletHolePos;
 
-				GameObject impactFragment = (GameObject)Instantiate (ImpactFragmentsPrefab, bulletHoleNS.transform.position, Quaternion.LookRotation (_bulletHoleNormal));
+				GameObject impactFragment = Instantiate (ImpactFragmentsPrefab, bulletHoleNS.transform.position, Quaternion.LookRotation (_bulletHoleNormal));
 
 				// rn the randomizer for impactFragment is the same as for regular bullethole, for now
 				float randomSize = UnityEngine.Random.Range (0.8f, 1.2f);
@@ -1258,7 +1258,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 
 
-		GameObject bloodChr = (GameObject)Instantiate(bloodCharacterHitPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
+		GameObject bloodChr = Instantiate(bloodCharacterHitPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
 		bloodChr.transform.parent = objHit.transform;
 		bloodChr.transform.localPosition = _bulletHolePos;
 
@@ -1317,11 +1317,11 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 				return;
 			}
 
-			GameObject bulletHole = (GameObject)Instantiate(BulletHolePrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
+			GameObject bulletHole = Instantiate(BulletHolePrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
 			bulletHole.transform.parent = objHit.transform;
 			bulletHole.transform.localPosition = _bulletHolePos;
 
-			GameObject impactFragment = (GameObject)Instantiate(ImpactFragmentsBiplanePrefab, bulletHole.transform.position, Quaternion.LookRotation(_bulletHoleNormal));
+			GameObject impactFragment = Instantiate(ImpactFragmentsBiplanePrefab, bulletHole.transform.position, Quaternion.LookRotation(_bulletHoleNormal));
 			bulletHole.transform.parent = objHit.transform;
 			// rn the randomizer for impactFragment is the same as for regular bullethole, for now
 
@@ -1340,7 +1340,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 	void ShellEject() {
 
-		GameObject shellInstant = (GameObject)Instantiate(ShellPrefab, ShellEjectSpawnPos.position, ShellEjectSpawnPos.rotation);
+		GameObject shellInstant = Instantiate(ShellPrefab, ShellEjectSpawnPos.position, ShellEjectSpawnPos.rotation);
 		Rigidbody shellRB = shellInstant.GetComponent<Rigidbody>();
 		shellRB.AddRelativeForce(0.28f, 0.3f, 0, ForceMode.Impulse); // forward
 		shellRB.AddRelativeTorque(UnityEngine.Random.Range(10f, 20f), UnityEngine.Random.Range(10f, 20f), UnityEngine.Random.Range(10f, 20f), ForceMode.Impulse);
@@ -1369,10 +1369,10 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		}
 
-		GameObject InstBulletBP = (GameObject)Instantiate(pScripts.playerVehiclesScript.BiplaneBulletPrefab, _bulletTracerPos, _bulletTracerRot);
+		GameObject InstBulletBP = Instantiate(pScripts.playerVehiclesScript.BiplaneBulletPrefab, _bulletTracerPos, _bulletTracerRot);
 		InstBulletBP.SetActive(true);
 
-		GameObject mF = (GameObject)Instantiate(pScripts.playerVehiclesScript.Biplane_MuzzleFlash_Prefab, _bulletTracerPos, _bulletTracerRot);
+		GameObject mF = Instantiate(pScripts.playerVehiclesScript.Biplane_MuzzleFlash_Prefab, _bulletTracerPos, _bulletTracerRot);
 		mF.transform.parent = pScripts.playerVehiclesScript.biplane.transform;
 
 		if (_L_or_R == "L") {
@@ -1396,7 +1396,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			if (bulletType_0M4_1Bi == 1)
 			{
-				GameObject InstBulletBP = (GameObject)Instantiate(BulletFXBiplanePrefab, _bulletTracerPos, _bulletTracerRot);
+				GameObject InstBulletBP = Instantiate(BulletFXBiplanePrefab, _bulletTracerPos, _bulletTracerRot);
 				InstBulletBP.SetActive(true);
 
 				Instantiate(Biplane_MuzzleFlash_Prefab, _bulletTracerPos, _bulletTracerRot);
@@ -1482,7 +1482,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	[Command]
 	void CmdSpawnGrenade()
     {
-		GameObject spawnedgrenade = (GameObject)Instantiate(grenadePrefab, transform.position + new Vector3(0f, 1f, 0f), transform.rotation);
+		GameObject spawnedgrenade = Instantiate(grenadePrefab, transform.position + new Vector3(0f, 1f, 0f), transform.rotation);
 
 		NetworkServer.Spawn(spawnedgrenade);
 	}
@@ -1620,7 +1620,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		} 
 
-		GameObject tracerClientInst = (GameObject)Instantiate(m4BulletClientTracerPrefab, _position, _rotation);
+		GameObject tracerClientInst = Instantiate(m4BulletClientTracerPrefab, _position, _rotation);
 		tracerClientInst.SetActive(true);
 	}
 
@@ -1638,7 +1638,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		}
 
-		GameObject tracerClientInst = (GameObject)Instantiate(sniperBulletClientTracerPrefab, _position, _rotation);
+		GameObject tracerClientInst = Instantiate(sniperBulletClientTracerPrefab, _position, _rotation);
 		tracerClientInst.SetActive(true);
 	}
 

@@ -102,7 +102,7 @@ public class Player_ThrowGrenade : NetworkBehaviour {
 		}
 		pendingGrenadeReleases--;
 
-		GameObject grenade = (GameObject)Instantiate (liveGrenadeOnServerPrefab, _pos, Quaternion.Euler (Vector3.zero));
+		GameObject grenade = Instantiate (liveGrenadeOnServerPrefab, _pos, Quaternion.Euler (Vector3.zero));
 
 		foreach (Collider col in pScripts.playerPickupItemsScript.handsAndArmsCol) {
 			Physics.IgnoreCollision (col, grenade.GetComponent<Collider>(), true);
@@ -149,7 +149,7 @@ public class Player_ThrowGrenade : NetworkBehaviour {
 
 		Vector3 pos = GameObject.Find (_NameOfGrenadeOwner).GetComponent<Player_ThrowGrenade> ().BeltGrenade1.transform.position;
 
-		GameObject grenade = (GameObject)Instantiate (liveGrenadeOnServerPrefab, pos, Quaternion.Euler (Vector3.zero));
+		GameObject grenade = Instantiate (liveGrenadeOnServerPrefab, pos, Quaternion.Euler (Vector3.zero));
 
 		grenade.GetComponent<Weapon_LiveGrenade> ().nameOfPlayerThatThrewMe = transform.name;
 		grenade.GetComponent<Weapon_LiveGrenade> ().isExplodingBeltGrenade = true;

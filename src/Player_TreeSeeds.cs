@@ -33,7 +33,7 @@ public class Player_TreeSeeds : NetworkBehaviour {
 		}
 		pScripts.playerPickupItemsScript.numOfTreeSeeds = pScripts.playerPickupItemsScript.numOfTreeSeeds - 1;
 
-		GameObject seed = (GameObject)Instantiate (treeSeedPrefab, pScripts.playerMovementScript.WeaponHolder.transform.position + pScripts.playerMovementScript.WeaponHolder.transform.forward * 0.7f, transform.rotation);
+		GameObject seed = Instantiate (treeSeedPrefab, pScripts.playerMovementScript.WeaponHolder.transform.position + pScripts.playerMovementScript.WeaponHolder.transform.forward * 0.7f, transform.rotation);
 
 		seed.GetComponent<Rigidbody> ().AddForce (GetComponent<Player_Shoot_secondAttempt> ().RecoilBaseTrans.forward * 12f, ForceMode.Impulse);
 

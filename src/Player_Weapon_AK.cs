@@ -334,7 +334,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 	void Shoot (bool _isBulletCam) {
 		if (isLocalPlayer) {
 			CmdShoot();
-			GameObject bulletGM = (GameObject) Instantiate (bulletPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
+			GameObject bulletGM = Instantiate (bulletPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
 			bulletGM.SetActive(true);
 			ammoInClip --;
 			pScripts.levelSettingsToPlayerScript.ammoInClipText.text = ammoInClip + "";
@@ -344,7 +344,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 				pScripts.playerCamScript.BulletCamTargetTrans = bulletGM.GetComponent<Weapon_Bullet>().bulletCamTrans;
 			}
 		} else {
-			GameObject bulletTracerGM = (GameObject) Instantiate (bulletClientTracerPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
+			GameObject bulletTracerGM = Instantiate (bulletClientTracerPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
 			bulletTracerGM.SetActive(true);
 		}
 
@@ -369,7 +369,7 @@ public class Player_Weapon_AK : NetworkBehaviour {
 		Invoke ("HideMuzzleFlashes", 0.03f);
 		PlayAudioShoot ();
 		
-		GameObject shellGM = (GameObject)Instantiate (shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
+		GameObject shellGM = Instantiate (shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
 		Rigidbody shellRB = shellGM.GetComponent<Rigidbody> ();
 		shellRB.AddRelativeForce (0.28f, 0.3f, 0f, ForceMode.Impulse);
 		shellRB.AddRelativeTorque (Random.Range(10f,20f), Random.Range (10f,20f), Random.Range (10f,20f), ForceMode.Impulse);

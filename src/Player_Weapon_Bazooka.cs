@@ -381,7 +381,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
             CmdShoot(_bulletPos, _bulletRot, _uniqueRocketName);
 
             // instantiate local bullet
-            GameObject rocketObj = (GameObject)Instantiate(bulletPrefab, _bulletPos, _bulletRot);
+            GameObject rocketObj = Instantiate(bulletPrefab, _bulletPos, _bulletRot);
             rocketObj.transform.name = _uniqueRocketName;
             rocketObj.SetActive(true);
 
@@ -402,7 +402,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
         }
         else
         {
-            GameObject rocketObj = (GameObject)Instantiate(bulletClientTracerPrefab, _bulletPos, _bulletRot);
+            GameObject rocketObj = Instantiate(bulletClientTracerPrefab, _bulletPos, _bulletRot);
             rocketObj.transform.name = _uniqueRocketName;
             rocketObj.SetActive(true);
         }
@@ -529,7 +529,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
     [ClientRpc]
     void RpcExplode(Vector3 explosionPOS, string _rocketDummyToDeleteName)
     {
-        GameObject explosion = (GameObject)Instantiate(ExplosionPrefab, explosionPOS, Quaternion.Euler(Vector3.zero));
+        GameObject explosion = Instantiate(ExplosionPrefab, explosionPOS, Quaternion.Euler(Vector3.zero));
 
         // delete rocket dummy
         if (_rocketDummyToDeleteName != string.Empty)
@@ -665,7 +665,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
     public void RpcShootLiveRocketOutOfAir(string _RocketName, Vector3 _explosionPos)
     {
         // spawn exposion
-        GameObject explosion = (GameObject)Instantiate(ExplosionPrefab, _explosionPos, Quaternion.Euler(Vector3.zero));
+        GameObject explosion = Instantiate(ExplosionPrefab, _explosionPos, Quaternion.Euler(Vector3.zero));
 
         // server only needs to play exposion
         if (isServer)

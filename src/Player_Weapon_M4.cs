@@ -358,7 +358,7 @@ public class Player_Weapon_M4 : NetworkBehaviour {
         if (isLocalPlayer) {
             CmdShoot();
             //Spawn Bullet
-            GameObject tempBullet = Instantiate(bulletPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation) as GameObject;
+            GameObject tempBullet = Instantiate(bulletPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
             tempBullet.SetActive(true);
 
             //Ammo minus > from ui
@@ -374,7 +374,7 @@ public class Player_Weapon_M4 : NetworkBehaviour {
             }
         }
         else {
-            GameObject tempBullet = Instantiate(bulletClientTracerPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation) as GameObject;
+            GameObject tempBullet = Instantiate(bulletClientTracerPrefab, bulletSpawnTrans.position, bulletSpawnTrans.rotation);
             tempBullet.SetActive(true);
         }
         //Player helmet wobble
@@ -406,7 +406,7 @@ public class Player_Weapon_M4 : NetworkBehaviour {
         PlayAudioShoot();
 
         //Spawn bullet shell & eject
-        GameObject tempShell = Instantiate(shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation) as GameObject;
+        GameObject tempShell = Instantiate(shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
 
         //Bullet shell shoot out
         Rigidbody rbTemp = tempShell.GetComponent<Rigidbody>();

@@ -347,7 +347,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 			
 			CmdShoot (_bulletPos, _bulletRot);
 
-			GameObject bullet = (GameObject)Instantiate (bulletPrefab, _bulletPos, _bulletRot);
+			GameObject bullet = Instantiate (bulletPrefab, _bulletPos, _bulletRot);
 			bullet.SetActive (true);
 
 			ammoInClip --;
@@ -362,7 +362,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 
 			//remote
 		} else {
-			GameObject clientBullet = (GameObject)Instantiate (bulletClientTracerPrefab, _bulletPos, _bulletRot);
+			GameObject clientBullet = Instantiate (bulletClientTracerPrefab, _bulletPos, _bulletRot);
 			clientBullet.SetActive (true);
 		}
 
@@ -374,7 +374,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 		muzFlashSelector = Random.Range (0, muzzleFlashes.Length);
 		muzzleFlashes [muzFlashSelector].enabled = true;
 		muzzleFlashes [muzFlashSelector].transform.localScale = new Vector3 (Random.Range (1.2f, 1.5f), Random.Range (1.2f, 1.5f), Random.Range (1.2f, 1.5f));
-		muzzleFlashes [muzFlashSelector].transform.localEulerAngles = new Vector3 (0f, 0f, (float)Random.Range (-300, 300));
+		muzzleFlashes [muzFlashSelector].transform.localEulerAngles = new Vector3 (0f, 0f, Random.Range (-300, 300));
 
 		if (Camera.main != null) {
 			spriteFlash.transform.LookAt (Camera.main.transform.position, Vector3.up);
@@ -386,7 +386,7 @@ public class Player_Weapon_Sniper : NetworkBehaviour {
 		Invoke ("HideMuzzleFlashes", 0.03f);
 		PlayAudioShoot ();
 
-		GameObject shell = (GameObject)Instantiate (shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
+		GameObject shell = Instantiate (shellPrefab, shellEjectSpawnTrans.position, shellEjectSpawnTrans.rotation);
 		Rigidbody shellRigidb = shell.GetComponent<Rigidbody> ();
 		shellRigidb.AddRelativeForce (0.28f, 0.3f, 0f, ForceMode.Impulse);
 		shellRigidb.AddRelativeTorque (Random.Range (10f, 20f), Random.Range (10f, 20f), Random.Range (10f, 20f), ForceMode.Impulse);

@@ -135,7 +135,7 @@ public class Weapon_Bullet : MonoBehaviour {
 						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, otherPlayerStringID, Mathf.RoundToInt(finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier), 50 * transform.forward / 3 * forceMultiplier);
 						
 						hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
-						GameObject bloodPart = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject bloodPart = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 
 						if(pScripts.levelSettingsToPlayerScript.bloodEffects) {
 							bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
@@ -166,7 +166,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							ShootersPlayerScript.CmdAddForceByName(hit.collider.name, transform.forward * 50 * forceMultiplier);
 						}
 
-						GameObject bloodPart = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject bloodPart = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						if(pScripts.levelSettingsToPlayerScript.bloodEffects) {
 							bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
 						}
@@ -257,7 +257,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.CompareTag("ShootPlayerItem")) {
 					if(!isServerBullet) {
 						Player.GetComponent<Player_PickupItems>().CmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name, transform.forward * 50 * forceMultiplier, hit.point);
-						GameObject hitPart = (GameObject)Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject hitPart = Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						ShootersPlayerScript.CmdMetalHitEffect(hit.point, hit.normal);
 					}
 					
@@ -280,20 +280,20 @@ public class Weapon_Bullet : MonoBehaviour {
 					if(!isServerBullet) {
 						hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(damage);
 						ShootersPlayerScript.CmdBreakableObjectGeneric(hit.collider.name, damage, 0);
-						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject impactObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 
 						float scaRand = Random.Range(0.8f, 1.2f);
 						float rotRand = Random.Range(-200f, 200f);
 
 						if(canPlaySoundOnImpactYet) {
-							GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+							GameObject bHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
 							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						} else {
-							GameObject bHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+							GameObject bHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
@@ -316,8 +316,8 @@ public class Weapon_Bullet : MonoBehaviour {
 				 // if bullet hits a b_tree
 				if(!bulletHasHit && hit.collider.tag == "Tree") {
 					if(!isServerBullet) {
-						GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
-						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject bHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject impactObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						bHole.transform.parent = hit.collider.transform;
 						ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						float scaRand = Random.Range(0.8f, 1.2f);
@@ -354,14 +354,14 @@ public class Weapon_Bullet : MonoBehaviour {
 						float scaRand = Random.Range(0.8f, 1.2f);
 						float rotRand = Random.Range(-200f, 200f);
 						if(canPlaySoundOnImpactYet) {
-							GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+							GameObject bHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 
 							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
 						} else {
-							GameObject bHole = (GameObject)Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+							GameObject bHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 							bHole.transform.parent = hit.collider.transform;
 							bHole.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 							bHole.transform.localEulerAngles += new Vector3(0, 0, rotRand);
@@ -369,7 +369,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 						}
 						
-						GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						GameObject impactObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						impactObj.transform.localScale += new Vector3(scaRand, scaRand, scaRand);
 						impactObj.transform.localEulerAngles += new Vector3(0, 0, rotRand);
 						
@@ -444,7 +444,7 @@ public class Weapon_Bullet : MonoBehaviour {
 		RaycastHit hit;
 		if(Physics.Raycast(ExitHoleRayCastTrans.position, ExitHoleRayCastTrans.forward, out hit, 2f, mask)) {
 			if(hit.collider.tag == "PlayerHitboxes" || hit.collider.tag == "BleedsWhenShot") {
-				GameObject bloodPart = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+				GameObject bloodPart = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 				if(pScripts.levelSettingsToPlayerScript.bloodEffects) {
 					bloodPart.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);
 				}
@@ -458,8 +458,8 @@ public class Weapon_Bullet : MonoBehaviour {
 					Destroy(bloodPart);
 				}
 			} else {
-				GameObject bHole = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
-				GameObject impactObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+				GameObject bHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+				GameObject impactObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 				bHole.transform.parent = hit.collider.transform;
 				ShootersPlayerScript.CmdBulletHoles(bHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 				float scaRand = Random.Range(0.8f, 1.2f);

@@ -89,7 +89,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, hitEnemy, Mathf.RoundToInt(ShootersPlayerScript.damage * (health.DamageMultiplier)), (50 * transform.forward) / 3);
                 hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
-                GameObject MyBloodCharacterHitObj = (GameObject)Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyBloodCharacterHitObj = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 // Parenting to the hit bone makes the effect follow the body, and its local
                 // position is what gets sent to other clients.
                 MyBloodCharacterHitObj.transform.parent = hit.collider.transform;
@@ -142,8 +142,8 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(ShootersPlayerScript.damage);
 
                 ShootersPlayerScript.CmdBreakableObjectGeneric(hit.collider.name, ShootersPlayerScript.damage, 0);
-                GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
-                GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyBulletHoleObj = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyFragmentsObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
                 ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
@@ -164,8 +164,8 @@ public class Weapon_M4_Bullet : MonoBehaviour
             if (!bulletHasHit && hit.collider.tag == "Tree")
             {
                 #region hitbullethole
-                GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
-                GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyBulletHoleObj = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyFragmentsObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
                 ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
@@ -197,8 +197,8 @@ public class Weapon_M4_Bullet : MonoBehaviour
                     hit.rigidbody.AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
                     ShootersPlayerScript.CmdAddForceByName(hit.collider.gameObject.name, 50 * transform.forward);
                 }
-                GameObject MyBulletHoleObj = (GameObject)Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
-                GameObject MyFragmentsObj = (GameObject)Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyBulletHoleObj = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                GameObject MyFragmentsObj = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                 MyBulletHoleObj.transform.parent = hit.collider.transform;
                 ShootersPlayerScript.CmdBulletHoles(MyBulletHoleObj.transform.localPosition, hit.normal, hit.collider.transform.name, true);
                 float randomSizeNumber = Random.Range(0.8f, 1.2f);
