@@ -203,7 +203,7 @@ public class Biplane_DamagePart : MonoBehaviour {
     private void OnCollisionEnter(Collision col)
     {
         // Crash damage is applied only on the server.
-        if (biplaneMain.GetComponent<Biplane>().isServer)
+        if (biplaneMain.isServer)
         {
             // Threshold on speed times impulse; e.g. 20 m/s * 200 = 4000 passes and deals
             // round(4000 / 80) = 50.

@@ -48,7 +48,7 @@ public class Debug_NameNetID : NetworkBehaviour
         {
             Count += 1;
             GameObject canvasScript =
-                Instantiate(debugCanvasPrefab, i.transform.position + new Vector3(0f, 0f, 0f), i.transform.rotation);
+                Instantiate(debugCanvasPrefab, i.transform.position, i.transform.rotation);
             // Parented so the label follows the networked object.
             canvasScript.transform.parent = i.transform;
             canvasScript.GetComponentInChildren<UnityEngine.UI.Text>().text = i.transform.name;

@@ -51,7 +51,7 @@ public class LanServerSearchAttept3 : MonoBehaviour
     {
         // Ending the receive here gives the sender's address, which becomes the server IP; the
         // packet contents are not checked.
-        Byte[] receiveBytes = udp_client.EndReceive(ar, ref remote_end);
+        udp_client.EndReceive(ar, ref remote_end);
         server_ip = remote_end.Address.ToString();
     }
 
@@ -72,7 +72,7 @@ public class LanServerSearchAttept3 : MonoBehaviour
         // server_ip fills in asynchronously, so pressing P again later shows it once it is known.
         if (server_ip == null)
             return;
-        DebugConsole.Log((server_ip).ToString());             //This is the server IP
+        DebugConsole.Log(server_ip);             //This is the server IP
 
         DebugConsole.Log((server_port).ToString());
     }

@@ -1156,7 +1156,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		}
 
-		GameObject metalHitEffect = Instantiate(metalHitEffectPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
+		Instantiate(metalHitEffectPrefab, _bulletHolePos, Quaternion.LookRotation(_bulletHoleNormal));
 
 	}
 

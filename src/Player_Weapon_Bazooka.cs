@@ -529,7 +529,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
     [ClientRpc]
     void RpcExplode(Vector3 explosionPOS, string _rocketDummyToDeleteName)
     {
-        GameObject explosion = Instantiate(ExplosionPrefab, explosionPOS, Quaternion.Euler(Vector3.zero));
+        Instantiate(ExplosionPrefab, explosionPOS, Quaternion.Euler(Vector3.zero));
 
         // delete rocket dummy
         if (_rocketDummyToDeleteName != string.Empty)
@@ -665,7 +665,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
     public void RpcShootLiveRocketOutOfAir(string _RocketName, Vector3 _explosionPos)
     {
         // spawn exposion
-        GameObject explosion = Instantiate(ExplosionPrefab, _explosionPos, Quaternion.Euler(Vector3.zero));
+        Instantiate(ExplosionPrefab, _explosionPos, Quaternion.Euler(Vector3.zero));
 
         // server only needs to play exposion
         if (isServer)

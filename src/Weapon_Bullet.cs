@@ -257,7 +257,7 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.CompareTag("ShootPlayerItem")) {
 					if(!isServerBullet) {
 						Player.GetComponent<Player_PickupItems>().CmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name, transform.forward * 50 * forceMultiplier, hit.point);
-						GameObject hitPart = Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+						Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 						ShootersPlayerScript.CmdMetalHitEffect(hit.point, hit.normal);
 					}
 					

@@ -172,7 +172,7 @@ public class Weapon_M4 : NetworkBehaviour
         }
 
         //spawn muzzle flash effect
-        GameObject _muzzleFlashPrefab = Instantiate(muzzleFlashPrefab, muzzleFlashTrans.position, muzzleFlashTrans.rotation);
+        Instantiate(muzzleFlashPrefab, muzzleFlashTrans.position, muzzleFlashTrans.rotation);
         // Recoil impulse of 2.1 backward along the muzzle, applied at the muzzle point so the gun
         // also rotates.
         rb.AddForceAtPosition(-bulletSpawnTrans.transform.forward * 2.1f, bulletSpawnTrans.position, ForceMode.Impulse);

@@ -93,7 +93,7 @@ public class Weapon_M4_Bullet : MonoBehaviour
                 // Parenting to the hit bone makes the effect follow the body, and its local
                 // position is what gets sent to other clients.
                 MyBloodCharacterHitObj.transform.parent = hit.collider.transform;
-                ShootersPlayerScript.CmdCharacterBloodEffect(MyBloodCharacterHitObj.transform.localPosition, hit.normal, hit.collider.transform.transform.transform.transform.transform.transform.name, 0);
+                ShootersPlayerScript.CmdCharacterBloodEffect(MyBloodCharacterHitObj.transform.localPosition, hit.normal, hit.collider.transform.name, 0);
 
                 float randomSizeNumber = Random.Range(0.03f, 0.032f);
                 float randomRotationZNumber = Random.Range(-200f, 200f);
