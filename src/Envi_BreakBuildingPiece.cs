@@ -69,7 +69,7 @@ public class Envi_BreakBuildingPiece : MonoBehaviour
         rb.isKinematic = false;
 
         // Spawn FX
-        GameObject fx = Instantiate(breakFX_Prefab, transform.position, Quaternion.Euler(new Vector3(0f, 0f, 0f)));
+        GameObject fx = Instantiate(breakFX_Prefab, transform.position, Quaternion.Euler(Vector3.zero));
 
         // Take count of broken piece in the master building script list
         parentBuildingScript.CountBrokenPieces(1);

@@ -22,7 +22,7 @@ public class Player_AnimMeshSlideCorrection : MonoBehaviour
     {
         if(isON){
             transform.localPosition = RelSrtPos;
-            transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+            transform.localEulerAngles = Vector3.zero;
         }
     }
 }

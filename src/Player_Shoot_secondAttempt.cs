@@ -928,8 +928,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 		yield return new WaitForSeconds(rate_of_fire);
 
-		RecoilLerpFireTrans.localEulerAngles = new Vector3(0, 0, 0);
-		RecoilLerpFireTrans.localPosition = new Vector3(0, 0, 0);
+		RecoilLerpFireTrans.localEulerAngles = Vector3.zero;
+		RecoilLerpFireTrans.localPosition = Vector3.zero;
 
 		recoilCurrentPosLerpRate = recoilPosLerpRate;
 		recoilCurrentRotLerpRate = recoilRotLerpRate;
@@ -968,7 +968,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 		muzzleFlashLight.enabled = false;
 		muzzle_flash[mfRandArrayElementSelector].SetActive(false);
 		muzzle_flash[mfRandArrayElementSelector].transform.localScale = new Vector3(1, 1, 1);
-		muzzle_flash[mfRandArrayElementSelector].transform.localEulerAngles = new Vector3(0, 0, 0);
+		muzzle_flash[mfRandArrayElementSelector].transform.localEulerAngles = Vector3.zero;
 
 		
 	}

@@ -209,7 +209,7 @@ public class Weapon_LiveGrenade : NetworkBehaviour
     [ClientRpc]
     void RpcGrenadeDetinate_2_ClientEffectsSide()
     {
-        Instantiate(grenadeFxPrefab, transform.position, Quaternion.Euler(new Vector3(0, 0, 0)));
+        Instantiate(grenadeFxPrefab, transform.position, Quaternion.Euler(Vector3.zero));
 
         // The host has already applied building-piece damage above, so it stops after the effect
         // to avoid hitting them twice.
