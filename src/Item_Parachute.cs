@@ -96,10 +96,4 @@ public class Item_Parachute : NetworkBehaviour {
     {
         NetworkServer.Destroy(gameObject);
     }
-
-
-    void UNetVersion()
-    {
-
-    }
 }

@@ -8,10 +8,4 @@ public class Item_PogoStick : NetworkBehaviour {
     /// </summary>
     public Transform bounceTrans;
     public AudioSource pogoAudioS;
-
-
-    void UNetVersion()
-    {
-
-    }
 }

@@ -16,10 +16,4 @@ public class Item_TreeSeedBag : NetworkBehaviour {
     {
         numOfTreeSeedsInBag = _numOfSeeds;
     }
-
-
-    void UNetVersion()
-    {
-
-    }
 }

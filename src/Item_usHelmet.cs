@@ -11,9 +11,4 @@ public class Item_usHelmet : NetworkBehaviour {
 	void Awake () {
 	
 	}
-
-    void UNetVersion()
-    {
-
-    }
 }

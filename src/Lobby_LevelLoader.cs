@@ -100,9 +100,4 @@ public class Lobby_LevelLoader : NetworkBehaviour {
         numOfPlayersThatAreClose = 0;
 
     }
-
-    void UNetVersion()
-    {
-
-    }
 }
