@@ -47,14 +47,14 @@ public class Debug_NameNetID : NetworkBehaviour
         foreach (NetworkIdentity i in items)
         {
             Count += 1;
-            GameObject canvasScript =
+            GameObject debugCanvas =
                 Instantiate(debugCanvasPrefab, i.transform.position, i.transform.rotation);
             // Parented so the label follows the networked object.
-            canvasScript.transform.parent = i.transform;
-            canvasScript.GetComponentInChildren<UnityEngine.UI.Text>().text = i.transform.name;
-            canvasScript.transform.LookAt(Camera.main.transform.position);
+            debugCanvas.transform.parent = i.transform;
+            debugCanvas.GetComponentInChildren<UnityEngine.UI.Text>().text = i.transform.name;
+            debugCanvas.transform.LookAt(Camera.main.transform.position);
             // Pushed 1.1 m toward the camera after facing it.
-            canvasScript.transform.position += canvasScript.transform.forward * 1.1f;
+            debugCanvas.transform.position += debugCanvas.transform.forward * 1.1f;
         }
 
         DebugConsole.Log("Number of Net IDs in scene :" + Count.ToString()) ;

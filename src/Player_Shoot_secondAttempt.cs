@@ -563,8 +563,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			return;
 		} else {
 
-			GameObject magObj = GameObject.Find (_playerID);
-			magObj.GetComponent<Player_Shoot_secondAttempt>().PlayReloadOnClients();
+			GameObject player = GameObject.Find (_playerID);
+			player.GetComponent<Player_Shoot_secondAttempt>().PlayReloadOnClients();
 
 		}
 	}
@@ -623,8 +623,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 			Debug.Log("network cancel relaod");
 
 			if (GameObject.Find (_playerID) != null) {
-				GameObject magObj = GameObject.Find(_playerID);
-				magObj.GetComponent<Player_Shoot_secondAttempt>().isReloadingInturpted = true;
+				GameObject player = GameObject.Find(_playerID);
+				player.GetComponent<Player_Shoot_secondAttempt>().isReloadingInturpted = true;
 
 
 			} 
@@ -790,8 +790,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			if (GameObject.Find(_playerID) != null)
 			{
-				GameObject magObj = GameObject.Find(_playerID);
-				magObj.GetComponent<Player_Shoot_secondAttempt>().NetworkReloadAK47();
+				GameObject player = GameObject.Find(_playerID);
+				player.GetComponent<Player_Shoot_secondAttempt>().NetworkReloadAK47();
 
 				NetworkReloadAK47();
 			}
@@ -823,8 +823,8 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 
 			if (GameObject.Find(_playerID) != null)
 			{
-				GameObject magObj = GameObject.Find(_playerID);
-				magObj.GetComponent<Player_Shoot_secondAttempt>().isReloadingInturpted = true;
+				GameObject player = GameObject.Find(_playerID);
+				player.GetComponent<Player_Shoot_secondAttempt>().isReloadingInturpted = true;
 			}
 
 
@@ -886,9 +886,9 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour {
 	{
 		if (!isLocalPlayer)
         {
-			GameObject ownerClipromise = GameObject.Find(_uIdenity);
+			GameObject owner = GameObject.Find(_uIdenity);
 
-			ownerClipromise.GetComponent<Player_Shoot_secondAttempt>().PlaySound(1);
+			owner.GetComponent<Player_Shoot_secondAttempt>().PlaySound(1);
 		}
 	}
 

@@ -105,8 +105,8 @@ public class Weapon_Bullet : MonoBehaviour {
 			if(!isClientTracerDummy) {
 				if(!bulletHasHit && hit.collider.tag == "PlayerHitboxes") {
 					if(!isServerBullet) {
-						Player_Hitboxes thisPScriptsHit = hit.collider.GetComponent<Player_Hitboxes>();
-						Player_ScriptsRef otherPlayerScripts = thisPScriptsHit.playerID.GetComponent<Player_ScriptsRef>();
+						Player_Hitboxes hitboxScript = hit.collider.GetComponent<Player_Hitboxes>();
+						Player_ScriptsRef otherPlayerScripts = hitboxScript.playerID.GetComponent<Player_ScriptsRef>();
 						bool sameTeam = false;
 
 						if(pScripts.playerTeamScript.team1or2 == otherPlayerScripts.playerTeamScript.team1or2){
@@ -122,9 +122,9 @@ public class Weapon_Bullet : MonoBehaviour {
 							pScripts.levelSettingsToPlayerScript.ToolTip("Same Team!", 3, 1);
 						}
 
-						string otherPlayerStringID = thisPScriptsHit.playerID.transform.name;
+						string otherPlayerStringID = hitboxScript.playerID.transform.name;
 
-						if(thisPScriptsHit.DamageMultiplier == 2f && (finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier) > 100) {
+						if(hitboxScript.DamageMultiplier == 2f && (finalDamageWithFriendlyFire * hitboxScript.DamageMultiplier) > 100) {
 							ShootersPlayerScript.CmdHeadOff(otherPlayerStringID, 50 * transform.forward);
 						}
 
@@ -132,7 +132,7 @@ public class Weapon_Bullet : MonoBehaviour {
 							ShootersPlayerScript.CmdKnockOverPlayerAndApplyForce(otherPlayerStringID, 50 * transform.forward * forceMultiplier, hit.point);
 						}
 
-						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, otherPlayerStringID, Mathf.RoundToInt(finalDamageWithFriendlyFire * thisPScriptsHit.DamageMultiplier), 50 * transform.forward / 3 * forceMultiplier);
+						ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, otherPlayerStringID, Mathf.RoundToInt(finalDamageWithFriendlyFire * hitboxScript.DamageMultiplier), 50 * transform.forward / 3 * forceMultiplier);
 						
 						hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 						GameObject bloodPart = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -236,10 +236,10 @@ public class Weapon_Bullet : MonoBehaviour {
 				 // if bullet hits a coop enemy
 				if(!bulletHasHit && hit.collider.tag == "CoopEnemy") {
 					if(!isServerBullet) {
-						_LevelSettingsToPlayer ProgressTracker = FindObjectOfType<_LevelSettingsToPlayer>();
-						ProgressTracker.COOPEnemiesKilledCount = ProgressTracker.COOPEnemiesKilledCount + 1;
+						_LevelSettingsToPlayer levelSettingsToPlayerScript = FindObjectOfType<_LevelSettingsToPlayer>();
+						levelSettingsToPlayerScript.COOPEnemiesKilledCount = levelSettingsToPlayerScript.COOPEnemiesKilledCount + 1;
 
-	                    ProgressTracker.COOP_EnemiesKilledText.text = ProgressTracker.COOPEnemiesKilledCount.ToString();
+	                    levelSettingsToPlayerScript.COOP_EnemiesKilledText.text = levelSettingsToPlayerScript.COOPEnemiesKilledCount.ToString();
 	                    
 	                    hit.collider.GetComponentInParent<AI_CoopEnemy>().isDead = true;
 	                    hit.collider.tag = "Untagged";
@@ -340,9 +340,9 @@ public class Weapon_Bullet : MonoBehaviour {
 				if(!bulletHasHit && hit.collider.tag != "Weapon" && hit.collider.tag != "Animal") {
 					if(hit.collider.tag == "Vehicle") {
 						if(!isServerBullet) {
-							string otherPlayerStringID = hit.collider.transform.name;
+							string biplanePartName = hit.collider.transform.name;
 							int velMag = Mathf.RoundToInt(hit.collider.GetComponentInParent<Rigidbody>().velocity.magnitude * 1.5f);
-							ShootersPlayerScript.CmdTellServerBiplaneWasShot(otherPlayerStringID, Mathf.RoundToInt(damage + velMag));
+							ShootersPlayerScript.CmdTellServerBiplaneWasShot(biplanePartName, Mathf.RoundToInt(damage + velMag));
 						}
 					}
 					if(!isServerBullet) {

@@ -82,11 +82,11 @@ public class Weapon_M4_Bullet : MonoBehaviour
         {
             if (!bulletHasHit && hit.collider.tag == "PlayerHitboxes")
             {
-                Player_Hitboxes health = hit.collider.GetComponent<Player_Hitboxes>();
-                string hitEnemy = health.playerID.transform.name;
+                Player_Hitboxes hitboxScript = hit.collider.GetComponent<Player_Hitboxes>();
+                string hitEnemy = hitboxScript.playerID.transform.name;
                 // Damage is the shooter's base damage scaled by the hitbox multiplier and rounded;
                 // the force argument is a third of the local impulse.
-                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, hitEnemy, Mathf.RoundToInt(ShootersPlayerScript.damage * (health.DamageMultiplier)), (50 * transform.forward) / 3);
+                ShootersPlayerScript.CmdTellServerWhoWasShot(Player.name, hitEnemy, Mathf.RoundToInt(ShootersPlayerScript.damage * (hitboxScript.DamageMultiplier)), (50 * transform.forward) / 3);
                 hit.collider.GetComponentInParent<Rigidbody>().AddForceAtPosition(50 * transform.forward, hit.point, ForceMode.Impulse);
 
                 GameObject MyBloodCharacterHitObj = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
@@ -113,10 +113,10 @@ public class Weapon_M4_Bullet : MonoBehaviour
             }
             if (!bulletHasHit && hit.collider.tag == "CoopEnemy")
             {
-                _LevelSettingsToPlayer LevelSettingsToPlayer = FindObjectOfType<_LevelSettingsToPlayer>();
+                _LevelSettingsToPlayer levelSettingsToPlayerScript = FindObjectOfType<_LevelSettingsToPlayer>();
                 // The SyncVar count is raised by one from the current value.
-                LevelSettingsToPlayer.COOPEnemiesKilledCount = LevelSettingsToPlayer.COOPEnemiesKilledCount + 1;
-                LevelSettingsToPlayer.COOP_EnemiesKilledText.text = LevelSettingsToPlayer.COOPEnemiesKilledCount.ToString();
+                levelSettingsToPlayerScript.COOPEnemiesKilledCount = levelSettingsToPlayerScript.COOPEnemiesKilledCount + 1;
+                levelSettingsToPlayerScript.COOP_EnemiesKilledText.text = levelSettingsToPlayerScript.COOPEnemiesKilledCount.ToString();
                 hit.collider.GetComponentInParent<AI_CoopEnemy>().isDead = true;
                 // Retagging prevents a later bullet from killing or counting the same enemy again
                 // before it is destroyed after five seconds.

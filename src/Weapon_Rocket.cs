@@ -83,8 +83,8 @@ public class Weapon_Rocket : MonoBehaviour
                 // the rocket is removed at once.
                 if (Vector3.Distance(bulletStartPos, hit.point) < 8 && hit.collider.CompareTag("PlayerHitboxes"))
                 {
-                    Player_Hitboxes health = hit.collider.GetComponent<Player_Hitboxes>();
-                    pScripts.playerPushedByRocketScript.CmdPushPlayerByRocket(health.playerID.name, hit.point, transform.forward);
+                    Player_Hitboxes hitboxScript = hit.collider.GetComponent<Player_Hitboxes>();
+                    pScripts.playerPushedByRocketScript.CmdPushPlayerByRocket(hitboxScript.playerID.name, hit.point, transform.forward);
                     Destroy(gameObject);
                     Destroy(bulletTracer);
 
