@@ -145,9 +145,9 @@ public class Player_ThrowGrenade : NetworkBehaviour {
 		}
 		owner.GetComponent<Player_PickupItems> ().numOfGrenades = owner.GetComponent<Player_PickupItems> ().numOfGrenades - 1;
 
-		GameObject.Find (_NameOfGrenadeOwner).GetComponent<Player_ThrowGrenade> ().RpcExplodeBletGrenade ();
+		owner.GetComponent<Player_ThrowGrenade> ().RpcExplodeBletGrenade ();
 
-		Vector3 pos = GameObject.Find (_NameOfGrenadeOwner).GetComponent<Player_ThrowGrenade> ().BeltGrenade1.transform.position;
+		Vector3 pos = owner.GetComponent<Player_ThrowGrenade> ().BeltGrenade1.transform.position;
 
 		GameObject grenade = Instantiate (liveGrenadeOnServerPrefab, pos, Quaternion.Euler (Vector3.zero));
 
