@@ -628,10 +628,8 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
             }
             if (col.tag == "Vehicle")
             {
-                string id = col.transform.name;
-                
                 int dmg = Mathf.RoundToInt(50 / Vector3.Distance(col.gameObject.transform.position, explosionPOS));
-                GameObject.Find(id).GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(dmg);
+                col.GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(dmg);
                 col.attachedRigidbody.AddExplosionForce(220, explosionPOS, RadiusOfSphere, 0.0f, ForceMode.Impulse);
             }
 

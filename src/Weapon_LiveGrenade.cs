@@ -187,12 +187,10 @@ public class Weapon_LiveGrenade : NetworkBehaviour
 
             if (h.tag == "Vehicle")
             {
-                string biplanePartName = h.transform.name;
                 int damageToDeal =
                 Mathf.RoundToInt(50 / Vector3.Distance(h.gameObject.transform.position, transform.position));
-                // Vehicle damage (50 / distance) is dealt here on the server to the part found by
-                // the hit object's name.
-                GameObject.Find(biplanePartName).GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(damageToDeal);
+                // Vehicle damage (50 / distance) is dealt here on the server to the hit part.
+                h.GetComponent<Biplane_DamagePart>().BiplanePartTakeDamage(damageToDeal);
 
 
                 h.attachedRigidbody.AddExplosionForce(100.0f, gameObject.transform.position, explotionRadius, 0.0f, ForceMode.VelocityChange);
