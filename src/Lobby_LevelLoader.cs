@@ -32,12 +32,6 @@ public class Lobby_LevelLoader : NetworkBehaviour {
 	
 	}
 
-    [Command]
-    void CmdServerChangeLevel(string _lvlName)
-    {
-        netManagerScript.ServerChangeScene(_lvlName);
-    }
-
     void CheckNumOfPlayersVsConnections()
     {
 
